@@ -1,0 +1,49 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+using Lorsalix.App.IO.Common;
+
+namespace SimpleWizard.Applications.Converters
+{
+		/// <summary>
+		/// Visible only for type 183 sensors whose firmware revision has major at least 2 and minor
+		/// at least 6.
+		/// </summary>
+		public class TwilightPirModeVisibilityConverter : IValueConverter
+		{
+				public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+				{
+						var sensor = value as ICyvetiaDevice;
+
+						if(sensor == null) return Visibility.Collapsed;
+
+						if((decimal)sensor.DeviceType != 183m)
+						{
+								return Visibility.Collapsed;
+						}
+
+						// The revision holds major in the high byte and minor in the low byte, so
+						// 0x0206 (518) gives major 2, minor 6.
+						var majorRevision = sensor.FirmwareRevision/256;
+						var minorRevision = sensor.FirmwareRevision - majorRevision*256;
+
+						// The minor check applies to every major from 2 up, so 3.0 to 3.5 stay
+						// hidden while 2.6 shows.
+						if(majorRevision >= 2)
+						{
+								if (minorRevision >= 6)
+								{
+										return Visibility.Visible;
+								}
+						}
+
+						return Visibility.Collapsed;
+
+				}
+
+				public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+				{
+						return DependencyProperty.UnsetValue;
+				}
+		}
+}
