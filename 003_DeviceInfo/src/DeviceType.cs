@@ -11,7 +11,14 @@ namespace DeviceInfo
             CyvetiaSwitch = 0xb5,
             CyvetiaSensor = 0xb6,
             CyvetiaMultiSensor = 0xb7,
-            CyvetiaPe = 0xfd
+            CyvetiaPe = 0xfd,
+            SWITCH = CyvetiaSwitch,
+            MotionSensor = CyvetiaSensor,
+            SENSOR_595 = CyvetiaSensor,
+            SmartSensor = CyvetiaMultiSensor,
+            SENSOR_MULTI = CyvetiaMultiSensor,
+            Sensor = CyvetiaPe,
+            SENSOR_595_1P0_4P5_MTR = CyvetiaPe
         }
 
         /// <summary>

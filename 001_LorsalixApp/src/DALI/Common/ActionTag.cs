@@ -13,6 +13,11 @@ namespace Lorsalix.App.DALI.Common {
         public const int CUSTOM_ACTION_ID = 150;
 
         /// <summary>
+        /// Action code of a press that does nothing and ends the presses ("Disabled").
+        /// </summary>
+        public const int NoPress = 255;
+
+        /// <summary>
         /// Every list below is built once in the static constructor and handed out as the same
         /// instance on every call. A caller that adds or removes items changes the options for
         /// every later device and input.

@@ -9,10 +9,8 @@ using Lorsalix.App.IO.Common;
 
 namespace Lorsalix.App.IO.Cyvetia
 {
-    /// <summary>
-    /// No creation policy is set, so whether instances are shared depends on the importer.
-    /// </summary>
     [Export(typeof(ICyvetiaDevice))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public class CyvetiaDevice : BasePropertyAwareObject, ICyvetiaDevice, IDALIDevice
     {
         protected bool _IsExtended;

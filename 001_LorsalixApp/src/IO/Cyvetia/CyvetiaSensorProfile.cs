@@ -5,10 +5,9 @@ using Lorsalix.App.Common;
 namespace Lorsalix.App.IO.Cyvetia
 {
     /// <summary>
-    /// Exported under ICyvetiaSwitchProfile although the class implements ICyvetiaSensorProfile;
     /// CyvetiaSensor builds its profiles with new rather than through composition.
     /// </summary>
-    [Export(typeof(ICyvetiaSwitchProfile))]
+    [Export(typeof(ICyvetiaSensorProfile))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public class CyvetiaSensorProfile : BasePropertyAwareObject, ICyvetiaSensorProfile
     {
