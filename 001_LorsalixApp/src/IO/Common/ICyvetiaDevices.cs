@@ -7,9 +7,9 @@ namespace Lorsalix.App.IO.Common
     /// </summary>
     public interface ICyvetiaDevices
     {
-        IDictionary<short, ICyvetiaDevice> ControlGears { get; set; }
+        IDictionary<short, ICyvetiaDevice> ControlGears { get; }
 
-        IDictionary<short, ICyvetiaDevice> ControlDevices { get; set; }
+        IDictionary<short, ICyvetiaDevice> ControlDevices { get; }
 
         /// <summary>
         /// Adds the device, replacing any device at its address.
