@@ -740,9 +740,8 @@ namespace TelveLix
 
             fRange = fRange / 65535;
 
-            // Profile is added a second time here, so the LSB is read from 200 + 2 × Profile,
-            // while the write method uses 200 + Profile. The MSB is read four commands above that.
-            bCmd += Profile;
+            // The LSB is read from 200 + Profile, as the write method uses. The MSB is read four
+            // commands above that.
 
             fTargetLux = 0;
             if (_Mode3.enhancedQuery(_Line, 254, bAddress, 222, bCmd, out byteArray))
