@@ -24,9 +24,7 @@ namespace Mode3serial
 
         #region Constructors
 
-        public PSmodethree()
-        {
-        }
+        public PSmodethree() { }
 
         /// <summary>
         /// Puts a new supply in mode 3 with two empty lines on the port and opens it.
@@ -58,39 +56,17 @@ namespace Mode3serial
         /// <summary>
         /// The supply this connection was last opened on.
         /// </summary>
-        public DaliSupply Supply
-        {
-            get { return _Supply; }
-        }
+        public DaliSupply Supply { get { return _Supply; } }
 
         #endregion
 
         #region Port and mode
 
-        public bool IsMode1PS(string portName)
-        {
-            return IsMode(portName, 1);
-        }
-
-        public bool IsMode2Ps(string portName)
-        {
-            return IsMode(portName, 2);
-        }
-
-        public bool IsMode3PS(string portName)
-        {
-            return IsMode(portName, 3);
-        }
-
-        public void SwitchMode1to3(string portName)
-        {
-            SwitchMode(portName, 1);
-        }
-
-        public void SwitchMode2To3(string portName)
-        {
-            SwitchMode(portName, 2);
-        }
+        public bool IsMode1PS(string portName) { return IsMode(portName, 1); }
+        public bool IsMode2Ps(string portName) { return IsMode(portName, 2); }
+        public bool IsMode3PS(string portName) { return IsMode(portName, 3); }
+        public void SwitchMode1to3(string portName) { SwitchMode(portName, 1); }
+        public void SwitchMode2To3(string portName) { SwitchMode(portName, 2); }
 
         /// <summary>
         /// Puts the open supply back into mode 1 and closes the port.
@@ -113,10 +89,7 @@ namespace Mode3serial
             return true;
         }
 
-        public void Close()
-        {
-            _IsOpen = false;
-        }
+        public void Close() { _IsOpen = false; }
 
         private bool IsMode(string portName, int mode)
         {
@@ -151,10 +124,7 @@ namespace Mode3serial
             return bus != null && !bus.Shorted;
         }
 
-        public byte MakeDALIShortAddress(byte address, int mode)
-        {
-            return (byte)(address == 255 ? 0xFE | mode : ((address & 0x3F) << 1) | mode);
-        }
+        public byte MakeDALIShortAddress(byte address, int mode) { return (byte)(address == 255 ? 0xFE | mode : ((address & 0x3F) << 1) | mode); }
 
         public void enhancedSet(byte line, byte cmd, int address, byte block, int data, bool flag)
         {
@@ -182,10 +152,7 @@ namespace Mode3serial
             return DaliSendM3(line, 3, 0, 0xA3, value, true, false, out reply);
         }
 
-        private DaliBusLine Bus(int line)
-        {
-            return _IsOpen && line >= 0 && line < 2 ? _Supply.Lines[line] : null;
-        }
+        private DaliBusLine Bus(int line) { return _IsOpen && line >= 0 && line < 2 ? _Supply.Lines[line] : null; }
 
         private void SendCommand(byte line, byte address, int opcode)
         {
@@ -193,10 +160,7 @@ namespace Mode3serial
             DaliSendM3(line, 3, 0, MakeDALIShortAddress(address, 1), (byte)opcode, true, false, out reply);
         }
 
-        private bool QueryGear(byte line, byte address, byte opcode, out byte[] reply)
-        {
-            return DaliSendM3(line, 3, 0, MakeDALIShortAddress(address, 1), opcode, false, true, out reply) && reply[0] != 1;
-        }
+        private bool QueryGear(byte line, byte address, byte opcode, out byte[] reply) { return DaliSendM3(line, 3, 0, MakeDALIShortAddress(address, 1), opcode, false, true, out reply) && reply[0] != 1; }
 
         private byte Read(byte line, byte address, byte block, int register)
         {
@@ -204,53 +168,22 @@ namespace Mode3serial
             return enhancedQuery(line, 254, address, block, register, out reply) ? reply[3] : (byte)0;
         }
 
-        private void Write(byte line, byte address, byte block, int register, byte value)
-        {
-            enhancedSet(line, (byte)register, address, block, value, false);
-        }
+        private void Write(byte line, byte address, byte block, int register, byte value) { enhancedSet(line, (byte)register, address, block, value, false); }
 
         #endregion
 
         #region Line state
 
-        public bool IsLineEmpty(int line)
-        {
-            DaliBusLine bus = Bus(line);
-            return bus == null || bus.Shorted || (bus.ControlGears.Count == 0 && bus.ControlDevices.Count == 0);
-        }
-
-        public bool IsLineShorted(int line)
-        {
-            DaliBusLine bus = Bus(line);
-            return bus != null && bus.Shorted;
-        }
-
-        public int MonitorLine(int line)
-        {
-            DaliBusLine bus = Bus(line);
-            return bus != null && bus.Monitored && !bus.Shorted ? bus.Traffic : 0;
-        }
-
-        public void SelectMonitorFunctionForLine(bool on, byte line)
-        {
-            DaliBusLine bus = Bus(line);
-            if (bus != null) bus.Monitored = on;
-        }
+        public bool IsLineEmpty(int line) { DaliBusLine bus = Bus(line); return bus == null || bus.Shorted || bus.ControlGears.Count + bus.ControlDevices.Count == 0; }
+        public bool IsLineShorted(int line) { return Bus(line) != null && Bus(line).Shorted; }
+        public int MonitorLine(int line) { DaliBusLine bus = Bus(line); return bus != null && bus.Monitored && !bus.Shorted ? bus.Traffic : 0; }
+        public void SelectMonitorFunctionForLine(bool on, byte line) { if (Bus(line) != null) Bus(line).Monitored = on; }
 
         /// <summary>
         /// Switches all gear on the line between maximum and off until Halt.
         /// </summary>
-        public void BroadCastCycle(int line)
-        {
-            DaliBusLine bus = Bus(line);
-            if (bus != null) bus.Cycle(true);
-        }
-
-        public void Halt(int line)
-        {
-            DaliBusLine bus = Bus(line);
-            if (bus != null) bus.Cycle(false);
-        }
+        public void BroadCastCycle(int line) { Bus(line)?.Cycle(true); }
+        public void Halt(int line) { Bus(line)?.Cycle(false); }
 
         #endregion
 
@@ -262,67 +195,25 @@ namespace Mode3serial
             SendCommand(line, 255, 0x80);
         }
 
-        public void ClearECD(byte line)
-        {
-            enhancedSet(line, 128, 255, 221, 0xFF, true);
-        }
-
-        public void ClearAddressingCounts(byte line)
-        {
-            DaliBusLine bus = Bus(line);
-            if (bus != null) bus.AddressingCount = 0;
-        }
-
-        public void StartAddressing(byte line)
-        {
-            DaliBusLine bus = Bus(line);
-            if (bus != null) bus.StartAddressing();
-        }
-
-        public byte GetAddressingStatus(byte line)
-        {
-            DaliBusLine bus = Bus(line);
-            return bus != null ? bus.AddressingStatus : (byte)0;
-        }
-
-        public int GetAddressingCount(int line)
-        {
-            DaliBusLine bus = Bus(line);
-            return bus != null ? bus.AddressingCount : 0;
-        }
-
-        public bool QueryECDAddress(byte line, byte address)
-        {
-            byte[] reply;
-            return QueryEcdAddressReturnResult(line, address, out reply);
-        }
+        public void ClearECD(byte line) { enhancedSet(line, 128, 255, 221, 0xFF, true); }
+        public void ClearAddressingCounts(byte line) { if (Bus(line) != null) Bus(line).AddressingCount = 0; }
+        public void StartAddressing(byte line) { Bus(line)?.StartAddressing(); }
+        public byte GetAddressingStatus(byte line) { return Bus(line)?.AddressingStatus ?? 0; }
+        public int GetAddressingCount(int line) { return Bus(line)?.AddressingCount ?? 0; }
+        public bool QueryECDAddress(byte line, byte address) { byte[] reply; return QueryEcdAddressReturnResult(line, address, out reply); }
 
         /// <summary>
         /// reply[3] is 3 when several control devices answered.
         /// </summary>
-        public bool QueryEcdAddressReturnResult(byte line, byte address, out byte[] reply)
-        {
-            return enhancedQuery(line, 145, address, 221, -2, out reply);
-        }
+        public bool QueryEcdAddressReturnResult(byte line, byte address, out byte[] reply) { return enhancedQuery(line, 145, address, 221, -2, out reply); }
 
-        public bool QueryECGAddress(byte line, byte address)
-        {
-            byte[] reply;
-            return QueryEcgAddressReturnResult(line, address, out reply);
-        }
+        public bool QueryECGAddress(byte line, byte address) { byte[] reply; return QueryEcgAddressReturnResult(line, address, out reply); }
 
         /// <summary>
         /// reply[3] is 3 when several control gear answered.
         /// </summary>
-        public bool QueryEcgAddressReturnResult(byte line, byte address, out byte[] reply)
-        {
-            return QueryGear(line, address, 0x91, out reply);
-        }
-
-        public bool QueryEcgRandomAddressHighReturnResult(byte line, byte address, out byte[] reply)
-        {
-            return QueryGear(line, address, 0xC2, out reply);
-        }
+        public bool QueryEcgAddressReturnResult(byte line, byte address, out byte[] reply) { return QueryGear(line, address, 0x91, out reply); }
+        public bool QueryEcgRandomAddressHighReturnResult(byte line, byte address, out byte[] reply) { return QueryGear(line, address, 0xC2, out reply); }
 
         public byte QueryEnhancedDeviceType(byte line, byte address)
         {
@@ -336,24 +227,14 @@ namespace Mode3serial
             return QueryGear(line, address, 0xC0, out low) && QueryGear(line, address, 0xC1, out high) ? low[3] | (high[3] << 8) : 0;
         }
 
-        public void FactoryReset(byte line, byte address)
-        {
-            enhancedSet(line, 0x29, address, 221, 0x52, true);
-        }
+        public void FactoryReset(byte line, byte address) { enhancedSet(line, 0x29, address, 221, 0x52, true); }
 
         #endregion
 
         #region Control gear
 
-        public void ECGAddToGroup(byte line, byte address, byte group)
-        {
-            SendCommand(line, address, 0x60 + group);
-        }
-
-        public void ECGRemoveFromGroup(byte line, byte address, byte group)
-        {
-            SendCommand(line, address, 0x70 + group);
-        }
+        public void ECGAddToGroup(byte line, byte address, byte group) { SendCommand(line, address, 0x60 + group); }
+        public void ECGRemoveFromGroup(byte line, byte address, byte group) { SendCommand(line, address, 0x70 + group); }
 
         public void ECGMoveAddress(byte line, byte oldAddress, byte newAddress)
         {
@@ -381,57 +262,24 @@ namespace Mode3serial
             return 255;
         }
 
-        public void ECGSwitchBroadcast(byte line, byte command)
-        {
-            SendCommand(line, 255, command);
-        }
-
-        public void ECGSwitchBallast(byte line, byte address, byte command)
-        {
-            SendCommand(line, address, command);
-        }
+        public void ECGSwitchBroadcast(byte line, byte command) { SendCommand(line, 255, command); }
+        public void ECGSwitchBallast(byte line, byte address, byte command) { SendCommand(line, address, command); }
 
         #endregion
 
         #region Switch (the registers TelveLix.Comms reaches for profile 0 and user sequence 0)
 
-        public void SwitchSelectSet(byte line, byte address, byte switchNo)
-        {
-            Write(line, address, 221, 198, switchNo);
-        }
-
-        public byte SwitchFunctionRead(byte line, byte address)
-        {
-            return Read(line, address, 221, 200);
-        }
-
-        public void SwitchFunctionWrite(byte line, byte address, byte value)
-        {
-            Write(line, address, 221, 200, value);
-        }
+        public void SwitchSelectSet(byte line, byte address, byte switchNo) { Write(line, address, 221, 198, switchNo); }
+        public byte SwitchFunctionRead(byte line, byte address) { return Read(line, address, 221, 200); }
+        public void SwitchFunctionWrite(byte line, byte address, byte value) { Write(line, address, 221, 200, value); }
 
         /// <summary>
         /// index is four times the switch number.
         /// </summary>
-        public byte SwitchActionRead(byte line, byte address, byte index)
-        {
-            return Read(line, address, 221, 204 + index);
-        }
-
-        public void SwitchActionWrite(byte line, byte address, byte index, byte value)
-        {
-            Write(line, address, 221, 204 + index, value);
-        }
-
-        public byte SwitchOverrideSequenceRead(byte line, byte address)
-        {
-            return Read(line, address, 221, 141);
-        }
-
-        public void SwitchOverrideSequenceWrite(byte line, byte address, byte value)
-        {
-            Write(line, address, 221, 141, value);
-        }
+        public byte SwitchActionRead(byte line, byte address, byte index) { return Read(line, address, 221, 204 + index); }
+        public void SwitchActionWrite(byte line, byte address, byte index, byte value) { Write(line, address, 221, 204 + index, value); }
+        public byte SwitchOverrideSequenceRead(byte line, byte address) { return Read(line, address, 221, 141); }
+        public void SwitchOverrideSequenceWrite(byte line, byte address, byte value) { Write(line, address, 221, 141, value); }
 
         public void UserSequenceRead(byte line, byte address, out byte action1, out byte delay1, out byte action2, out byte delay2, out byte action3)
         {
@@ -455,30 +303,11 @@ namespace Mode3serial
 
         #region Sensor
 
-        public byte SensorModeRead(byte line, byte address)
-        {
-            return Read(line, address, 222, 232);
-        }
-
-        public void SensorModeWrite(byte line, byte address, byte value)
-        {
-            Write(line, address, 222, 232, value);
-        }
-
-        public byte SensorMotionTurnOnRead(byte line, byte address)
-        {
-            return Read(line, address, 222, 182);
-        }
-
-        public void SensorMotionTurnOnWrite(byte line, byte address, byte value)
-        {
-            Write(line, address, 222, 182, value);
-        }
-
-        public byte SensorTargetsRead(byte line, byte address)
-        {
-            return Read(line, address, 221, 228);
-        }
+        public byte SensorModeRead(byte line, byte address) { return Read(line, address, 222, 232); }
+        public void SensorModeWrite(byte line, byte address, byte value) { Write(line, address, 222, 232, value); }
+        public byte SensorMotionTurnOnRead(byte line, byte address) { return Read(line, address, 222, 182); }
+        public void SensorMotionTurnOnWrite(byte line, byte address, byte value) { Write(line, address, 222, 182, value); }
+        public byte SensorTargetsRead(byte line, byte address) { return Read(line, address, 221, 228); }
 
         /// <summary>
         /// The four targets sit four registers apart from 228 + profile.
@@ -491,45 +320,14 @@ namespace Mode3serial
             Write(line, address, 221, 240 + profile, target4);
         }
 
-        public byte SensorIdleOffRead(byte line, byte address)
-        {
-            return Read(line, address, 222, 220);
-        }
-
-        public void SensorIdleOffWrite(byte line, byte address, byte value)
-        {
-            Write(line, address, 222, 220, value);
-        }
-
-        public byte SensorReceivedOffRead(byte line, byte address)
-        {
-            return Read(line, address, 222, 236);
-        }
-
-        public void SensorReceivedOffWrite(byte line, byte address, byte value)
-        {
-            Write(line, address, 222, 236, value);
-        }
-
-        public byte SensorReceivedOnRead(byte line, byte address)
-        {
-            return Read(line, address, 222, 240);
-        }
-
-        public void SensorReceivedOnWrite(byte line, byte address, byte value)
-        {
-            Write(line, address, 222, 240, value);
-        }
-
-        public byte SensorPIRSensitivityRead(byte line, byte address)
-        {
-            return Read(line, address, 222, 195);
-        }
-
-        public void SensorPIRSensitivityWrite(byte line, byte address, byte value)
-        {
-            Write(line, address, 222, 195, value);
-        }
+        public byte SensorIdleOffRead(byte line, byte address) { return Read(line, address, 222, 220); }
+        public void SensorIdleOffWrite(byte line, byte address, byte value) { Write(line, address, 222, 220, value); }
+        public byte SensorReceivedOffRead(byte line, byte address) { return Read(line, address, 222, 236); }
+        public void SensorReceivedOffWrite(byte line, byte address, byte value) { Write(line, address, 222, 236, value); }
+        public byte SensorReceivedOnRead(byte line, byte address) { return Read(line, address, 222, 240); }
+        public void SensorReceivedOnWrite(byte line, byte address, byte value) { Write(line, address, 222, 240, value); }
+        public byte SensorPIRSensitivityRead(byte line, byte address) { return Read(line, address, 222, 195); }
+        public void SensorPIRSensitivityWrite(byte line, byte address, byte value) { Write(line, address, 222, 195, value); }
 
         /// <summary>
         /// The PE target of profile 0 at register 200: low byte, then high byte after byte select 1,
