@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Windows;
 using Lorsalix.App.UI.WPF.Views;
@@ -24,6 +25,16 @@ namespace SimpleWizard.Presentations.Views
         {
             this.Owner = owner as Window;
             this.ShowDialog();
+        }
+
+        /// <summary>
+        /// Closing only hides, so the prompt can be shown again; the answer then counts as
+        /// cancelled.
+        /// </summary>
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            e.Cancel = true;
+            this.Hide();
         }
 
         #region IUserPromptView Members

@@ -1,0 +1,28 @@
+using System.ComponentModel;
+using System.ComponentModel.Composition;
+using System.Windows;
+using SimpleWizard.Applications.Views;
+
+namespace SimpleWizard.Presentations.Views
+{
+    /// <summary>
+    /// Interaction logic for AddressSelectionDialogView.xaml
+    /// </summary>
+    [Export(typeof(IAddressSelectionDialogView))]
+    public partial class AddressSelectionDialogView : Window, IAddressSelectionDialogView
+    {
+        public AddressSelectionDialogView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The view model shows this same window again, so closing it only hides it.
+        /// </summary>
+        protected override void OnClosing(CancelEventArgs e)
+        {
+            e.Cancel = true;
+            Hide();
+        }
+    }
+}
