@@ -14,7 +14,6 @@ namespace Lorsalix.App.Common
 	/// the user-interface context.
 	/// </summary>
 	public class SimpleAsyncObservableCollection<T> : ObservableCollection<T>
-		where T: new()
 	{
 		static object _NewSyncRoot = new object();
 		private readonly object _SyncRoot = new object();

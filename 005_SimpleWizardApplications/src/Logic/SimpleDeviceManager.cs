@@ -43,7 +43,7 @@ namespace SimpleWizard.Applications.Logic
         {
             this._PowerSupply = powerSupply;
             this._CommsM3 = comms;
-            this._cyvetiaComms = new TelveLix.Comms() { serialPort = WizardHelper.DefaultCommM3 };
+            this._cyvetiaComms = new TelveLix.Comms() { serialPort = (PSmodethree)WizardHelper.DefaultCommM3 };
             this._LastScanTime = new Dictionary<DaliLine, DateTime>();
             // The control gear sweep and the control device sweep each cover 64 addresses. Each
             // address adds 50/64 = 0.78125, so the two sweeps together reach 100. Progress is
@@ -80,7 +80,7 @@ namespace SimpleWizard.Applications.Logic
 
         private bool QueryEcdAddressWithDuplicateCheck(byte line, byte address, DeviceDiscoveryResult testResult)
         {
-            PSmodethree Temp = WizardHelper.DefaultCommM3;
+            PSmodethree Temp = (PSmodethree)WizardHelper.DefaultCommM3;
             byte[] returnBuffer;
             bool retVal = Temp.QueryEcdAddressReturnResult(line, address, out returnBuffer);
             // A value of 3 in byte 3 of the reply marks a collision, where several devices
@@ -95,7 +95,7 @@ namespace SimpleWizard.Applications.Logic
 
         private bool QueryEcgAddressWithDuplicateCheck(byte line, byte address, DeviceDiscoveryResult testResult)
         {
-            PSmodethree Temp = WizardHelper.DefaultCommM3;
+            PSmodethree Temp = (PSmodethree)WizardHelper.DefaultCommM3;
             byte[] returnBuffer;
             bool retVal = Temp.QueryEcgAddressReturnResult(line, address, out returnBuffer);
             if (returnBuffer[3] == 3) // two or more devices respond
@@ -271,7 +271,7 @@ namespace SimpleWizard.Applications.Logic
                     }
                     else
                     {
-                        testResult.Complete("Completed", ActionStatus.Ready);
+                        testResult.Complete("Completed", ActionStatus.Successful);
                     }
 
                     MarkAsCompleted(testResult);
