@@ -36,6 +36,8 @@ using System.Windows;
 
 namespace SimpleWizard.Applications.ViewModels
 {
+    using MigraDoc = MigraDocCore;
+
     [System.ComponentModel.Composition.Export]
     public class DeviceConfigurationViewModel : NavigableViewModel<IDeviceConfigurationView>
     {
@@ -1056,7 +1058,7 @@ namespace SimpleWizard.Applications.ViewModels
             {
                 docRenderer.RenderObject( gfx, XUnit.FromCentimeter( 1.9 ), XUnit.FromCentimeter( 3.9 ), "17cm", contentPara );
 
-                var pdfOption = new XPdfFontOptions( PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always );
+                var pdfOption = new XPdfFontOptions( PdfFontEncoding.WinAnsi );
                 var tnrFont = new XFont( "Times New Roman", 11.0, XFontStyle.Regular, pdfOption );
 
                 // Sign page: two signature lines side by side, customer on the left and installer
@@ -1073,7 +1075,7 @@ namespace SimpleWizard.Applications.ViewModels
             {
                 docRenderer.RenderObject( gfx, XUnit.FromCentimeter( 1.9 ), XUnit.FromCentimeter( 3.9 ), "17cm", contentTable );
 
-                var pdfOption = new XPdfFontOptions( PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always );
+                var pdfOption = new XPdfFontOptions( PdfFontEncoding.WinAnsi );
                 var tnrFont = new XFont( "Times New Roman", 10.0, XFontStyle.Regular, pdfOption );
 
                 // Content pages: initial lines near the bottom of the page, above the footer.

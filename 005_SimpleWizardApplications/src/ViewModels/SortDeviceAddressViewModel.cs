@@ -12,7 +12,6 @@ using Lorsalix.App.UI.WPF.Helper;
 using System.Threading;
 using SimpleWizard.Applications.Logic;
 using System.Windows.Threading;
-using SimpleWizard.Applications.Common.Resources;
 using System.Threading.Tasks;
 using System.Windows;
 

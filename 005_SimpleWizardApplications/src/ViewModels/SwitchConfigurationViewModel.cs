@@ -17,7 +17,6 @@ using System.Collections.ObjectModel;
 using SimpleWizard.Applications.Common;
 using SimpleWizard.Applications.Logic;
 using System.Windows;
-using SimpleWizard.Applications.Common.Profile;
 
 #endregion
 
