@@ -138,6 +138,8 @@ namespace SimpleWizard.Applications.ViewModels
                 // The cast truncates without checking, so 256 becomes 0; the selector must supply
                 // values from 0 to 255.
                 _Scene.Value = (byte)value;
+                RaisePropertyChanged(() => Scene);
+                RaisePropertyChanged(() => SceneEnabled);
             }
 
             // Closes the selector even when the parameter did not parse.

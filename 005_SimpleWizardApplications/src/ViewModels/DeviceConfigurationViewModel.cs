@@ -1477,6 +1477,7 @@ namespace SimpleWizard.Applications.ViewModels
 
                             default:
                                 MessageServiceHelper.DefaultService.ShowWarning( "Sorry, this device can not be configured." );
+                                ActiveConfiguration = null;
                                 break;
                         }
                     }
@@ -1573,6 +1574,7 @@ namespace SimpleWizard.Applications.ViewModels
                 handler.OnDragOver = OnDragOver;
                 handler.OnDrop = OnDrop;
 
+                groups.Add( group );
                 handlers.Add( handler );
             }
 

@@ -80,6 +80,7 @@ namespace SimpleWizard.Applications.ViewModels
             {
                 // Throws if BallastData is null. The cast truncates values outside 0 to 255.
                 BallastData.PowerOnLevel.Value = (byte)value;
+                RaisePropertyChanged(() => BallastData);
             }
 
             IsSelectorOpen = false;

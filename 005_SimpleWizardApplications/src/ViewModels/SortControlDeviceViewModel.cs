@@ -310,6 +310,11 @@ namespace SimpleWizard.Applications.ViewModels
                 // Must run before Address changes, since the table is keyed by the old address.
                 line.Devices.ControlDevices.Remove(device.Address);
                 device.Address = newAddress;
+                // The slave of a switch and the switch part of a multi-sensor share its address.
+                var deviceSwitch = device as ICyvetiaSwitch;
+                if (deviceSwitch != null && deviceSwitch.SwitchSlave != null) deviceSwitch.SwitchSlave.Address = newAddress;
+                var deviceSensor = device as ICyvetiaSensor;
+                if (deviceSensor != null && deviceSensor.SwitchDevice != null) deviceSensor.SwitchDevice.Address = newAddress;
                 line.Devices.AddDevice(device);
                 if (refreshList)
                 {
@@ -375,8 +380,6 @@ namespace SimpleWizard.Applications.ViewModels
                 _selectionTimer = null;
             }
             RefreshSelectionCommandStatus();
-            // If the timer ended above, CheckSelection's own Stop calls would throw on the null
-            // timer.
             CheckSelection();
         }
 
@@ -386,7 +389,7 @@ namespace SimpleWizard.Applications.ViewModels
             // matches the shown line and is ended.
             if ((LineASelected && _cyvetiaComms.DALILine != (byte)DaliLine.LineA) || (!LineASelected && _cyvetiaComms.DALILine != (byte)DaliLine.LineB))
             {
-                _selectionTimer.Stop();
+                _selectionTimer?.Stop();
                 _selectionTimer = null;
                 RefreshSelectionCommandStatus();
                 return;
@@ -402,7 +405,7 @@ namespace SimpleWizard.Applications.ViewModels
                 {
                     SelectedEcdInList = selected;
                     RaisePropertyChanged(() => SelectedEcdInList);
-                    _selectionTimer.Stop();
+                    _selectionTimer?.Stop();
                     _selectionTimer = null;
                     RefreshSelectionCommandStatus();
                     return;
@@ -410,7 +413,7 @@ namespace SimpleWizard.Applications.ViewModels
 
                 // A selected address with no local entry ends the watch and is reported by its
                 // line letter and address, such as "EA12".
-                _selectionTimer.Stop();
+                _selectionTimer?.Stop();
                 _selectionTimer = null;
                 RefreshSelectionCommandStatus();
 

@@ -148,7 +148,7 @@ namespace SimpleWizard.Applications.ViewModels
         /// <value>
         /// The action text.
         /// </value>
-        private string ActionText
+        public string ActionText
         {
             get
             {

@@ -65,7 +65,9 @@ namespace SimpleWizard.Applications.ViewModels
                     // CurrentViewModel setter reads NextViewModel and PreviousViewModel.
                     BuildLinking();
 
-                    // Null when the dictionary is empty.
+                    // Null when the dictionary is empty. Activated before it is shown, as on every
+                    // other move.
+                    if (_FirstViewModel != null) _FirstViewModel.Activate();
                     CurrentViewModel = _FirstViewModel;
                 }
             }
