@@ -1389,7 +1389,7 @@ namespace SimpleWizard.Applications.ViewModels
                 // default PDF viewer.
                 var fileName = "SimpleWizard-Report-" + now.ToString( "yyyy-MM-dd-HH-mm-ss" ) + ".pdf";
                 doc.Save( fileName );
-                Process.Start( fileName );
+                Process.Start( new ProcessStartInfo( fileName ) { UseShellExecute = true } );
             }
             catch ( Exception ex )
             {
