@@ -1389,7 +1389,7 @@ namespace SimpleWizard.Applications.ViewModels
                 // default PDF viewer.
                 var fileName = "SimpleWizard-Report-" + now.ToString( "yyyy-MM-dd-HH-mm-ss" ) + ".pdf";
                 doc.Save( fileName );
-                Process.Start( fileName );
+                Process.Start( new ProcessStartInfo( fileName ) { UseShellExecute = true } );
             }
             catch ( Exception ex )
             {
@@ -1477,6 +1477,7 @@ namespace SimpleWizard.Applications.ViewModels
 
                             default:
                                 MessageServiceHelper.DefaultService.ShowWarning( "Sorry, this device can not be configured." );
+                                ActiveConfiguration = null;
                                 break;
                         }
                     }
@@ -1573,6 +1574,7 @@ namespace SimpleWizard.Applications.ViewModels
                 handler.OnDragOver = OnDragOver;
                 handler.OnDrop = OnDrop;
 
+                groups.Add( group );
                 handlers.Add( handler );
             }
 
