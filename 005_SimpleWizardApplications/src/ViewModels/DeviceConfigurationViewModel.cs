@@ -12,12 +12,12 @@ using Lorsalix.App.UI.WPF.Helper;
 
 using DeviceInfo;
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.Rendering;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 
 using SimpleWizard.Applications.Common;
 using SimpleWizard.Applications.Common.Device;
@@ -36,6 +36,8 @@ using System.Windows;
 
 namespace SimpleWizard.Applications.ViewModels
 {
+    using MigraDoc = MigraDocCore;
+
     [System.ComponentModel.Composition.Export]
     public class DeviceConfigurationViewModel : NavigableViewModel<IDeviceConfigurationView>
     {
@@ -1056,7 +1058,7 @@ namespace SimpleWizard.Applications.ViewModels
             {
                 docRenderer.RenderObject( gfx, XUnit.FromCentimeter( 1.9 ), XUnit.FromCentimeter( 3.9 ), "17cm", contentPara );
 
-                var pdfOption = new XPdfFontOptions( PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always );
+                var pdfOption = new XPdfFontOptions( PdfFontEncoding.WinAnsi );
                 var tnrFont = new XFont( "Times New Roman", 11.0, XFontStyle.Regular, pdfOption );
 
                 // Sign page: two signature lines side by side, customer on the left and installer
@@ -1073,7 +1075,7 @@ namespace SimpleWizard.Applications.ViewModels
             {
                 docRenderer.RenderObject( gfx, XUnit.FromCentimeter( 1.9 ), XUnit.FromCentimeter( 3.9 ), "17cm", contentTable );
 
-                var pdfOption = new XPdfFontOptions( PdfFontEncoding.WinAnsi, PdfFontEmbedding.Always );
+                var pdfOption = new XPdfFontOptions( PdfFontEncoding.WinAnsi );
                 var tnrFont = new XFont( "Times New Roman", 10.0, XFontStyle.Regular, pdfOption );
 
                 // Content pages: initial lines near the bottom of the page, above the footer.
@@ -1387,7 +1389,7 @@ namespace SimpleWizard.Applications.ViewModels
                 // default PDF viewer.
                 var fileName = "SimpleWizard-Report-" + now.ToString( "yyyy-MM-dd-HH-mm-ss" ) + ".pdf";
                 doc.Save( fileName );
-                Process.Start( fileName );
+                Process.Start( new ProcessStartInfo( fileName ) { UseShellExecute = true } );
             }
             catch ( Exception ex )
             {
@@ -1475,6 +1477,7 @@ namespace SimpleWizard.Applications.ViewModels
 
                             default:
                                 MessageServiceHelper.DefaultService.ShowWarning( "Sorry, this device can not be configured." );
+                                ActiveConfiguration = null;
                                 break;
                         }
                     }
@@ -1571,6 +1574,7 @@ namespace SimpleWizard.Applications.ViewModels
                 handler.OnDragOver = OnDragOver;
                 handler.OnDrop = OnDrop;
 
+                groups.Add( group );
                 handlers.Add( handler );
             }
 

@@ -12,7 +12,6 @@ using Lorsalix.App.UI.WPF.Helper;
 using System.Threading;
 using SimpleWizard.Applications.Logic;
 using System.Windows.Threading;
-using SimpleWizard.Applications.Common.Resources;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -149,7 +148,7 @@ namespace SimpleWizard.Applications.ViewModels
         /// <value>
         /// The action text.
         /// </value>
-        private string ActionText
+        public string ActionText
         {
             get
             {
