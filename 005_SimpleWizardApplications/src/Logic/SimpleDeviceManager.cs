@@ -623,7 +623,7 @@ namespace SimpleWizard.Applications.Logic
             }
             catch (Exception ex)
             {
-                AppLoggerService.DefaultService.Error("Error on QueryEnhancedDevice()", ex);
+                AppLoggerService.DefaultService.Error("Error on QueryNonEnhancedDevice()", ex);
             }
             return null;
         }
@@ -783,7 +783,7 @@ namespace SimpleWizard.Applications.Logic
             }
             catch (Exception ex)
             {
-                AppLoggerService.DefaultService.Error("Error on UpdateControlGearSimple()", ex);
+                AppLoggerService.DefaultService.Error("Error on UpdateSwitchSimple()", ex);
                 Result.CurrentProgressStatus.Complete("Update completed.", ActionStatus.Complete);
             }
             finally
