@@ -122,10 +122,15 @@ namespace SimpleWizard.Tests
 
             _Ps.AddControlGear(0, 60, 0x111111);
             var result = new DeviceDiscoveryResult("Line A");
-            Task scan = Task.Factory.StartNew(() => _Manager.StartScan(DaliLine.LineA, result));
-            Thread.Sleep(300);
-            _Manager.StopScan(DaliLine.LineA);
-            Assert.True(scan.Wait(2000));
+            // Stop is pressed once the gear sweep has begun.
+            result.CurrentProgressStatus.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "PercentCompleted" && result.CurrentProgressStatus.PercentCompleted > 0)
+                {
+                    _Manager.StopScan(DaliLine.LineA);
+                }
+            };
+            _Manager.StartScan(DaliLine.LineA, result);
             Assert.Equal("Terminated Early", result.CurrentProgressStatus.Status);
             Assert.Empty(LineA.Devices.ControlGears);
         }
