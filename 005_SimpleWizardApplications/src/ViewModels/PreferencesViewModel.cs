@@ -165,7 +165,6 @@ namespace SimpleWizard.Applications.ViewModels
 			StartRefreshTimer();
 
 			thisWindow.ShowDialog();
-			StopRefreshTimer();
 		}
 
 		public void Close()
@@ -218,20 +217,20 @@ namespace SimpleWizard.Applications.ViewModels
 				_RefreshTimer.Elapsed += new ElapsedEventHandler(OnRefreshTimerEvent);
 			}
 			// System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread, so
-			// the handler hands each refresh to the window's dispatcher.
+			// each refresh runs off the window's dispatcher.
 			_RefreshTimer.Interval = 5000;
 			_RefreshTimer.Start();
 		}
 
 		private void StopRefreshTimer()
 		{
-			// Runs when the dialog has been hidden or closed.
+			// Only Close stops the timer; hiding the window through CloseWindow leaves it running.
 			_RefreshTimer.Stop();
 		}
 
 		private void OnRefreshTimerEvent(Object source, ElapsedEventArgs e)
 		{
-			((Window)_View).Dispatcher.Invoke(new Action(RefreshRemoteDesktopValue));
+			RefreshRemoteDesktopValue();
 		}
 
 		/// <summary>
