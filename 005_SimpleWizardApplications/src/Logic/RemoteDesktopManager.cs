@@ -217,7 +217,7 @@ namespace SimpleWizard.Applications.Logic
             var process = new Process
             {
                 EnableRaisingEvents = false,
-                StartInfo = { FileName = "systempropertiesremote.exe" }
+                StartInfo = { FileName = "systempropertiesremote.exe", UseShellExecute = true }
             };
 
 
