@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using System.Threading.Tasks;
 using Lorsalix.App.Common;
 using Lorsalix.App.IO.Common;
 using Lorsalix.App.IO.Cyvetia;
