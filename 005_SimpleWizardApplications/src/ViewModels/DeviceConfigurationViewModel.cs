@@ -1147,9 +1147,10 @@ namespace SimpleWizard.Applications.ViewModels
                 {
                     Result.CurrentProgressStatus.StartProgressing( "Reading ECD " + ( line == DaliLine.LineA ? "A" : "B" ) + device.Address + " configuration ..", Result.CurrentProgressStatus.PercentCompleted + progressPerDevice, 0 );
                     // A fresh device object receives the read data. It starts from the scanned
-                    // device's revision, type and slave type, and is marked extended and master.
+                    // device's revision, GTIN, type and slave type, and is marked extended and master.
                     ICyvetiaDevice readData = _Manager.CreateEnhancedDevice( ( byte )device.Address, ( byte )device.Line, ( byte )device.DeviceType, false );
                     readData.FirmwareRevision = device.FirmwareRevision;
+                    readData.Gtin = device.Gtin;
                     readData.IsExtended = true;
                     readData.IsMaster = true;
                     readData.SlaveType = device.SlaveType;
