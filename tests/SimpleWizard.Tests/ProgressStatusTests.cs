@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading;
 using Lorsalix.App.Common;
 using Xunit;
 
@@ -6,7 +8,7 @@ namespace SimpleWizard.Tests
     public class ProgressStatusTests
     {
         [Theory]
-        [InlineData(3, new[] { 33, 66, 99 })]
+        [InlineData(3, new[] { 33, 67, 100 })]
         [InlineData(0, new[] { 10, 10 })]
         public void AdvanceStepsByTheShareOfEachStep(int totalSteps, int[] expected)
         {
@@ -37,6 +39,22 @@ namespace SimpleWizard.Tests
             progress.Complete(string.Empty, ActionStatus.Failure);
 
             Assert.Equal(ActionStatus.None, progress.Result);
+        }
+
+        [Fact]
+        public void CompleteRightAfterAutoStartLeavesNoAutoProgress()
+        {
+            // Completed before the pool tasks of the auto start have run.
+            var runs = Enumerable.Range(0, 20).Select(i => new ProgressStatus("Scan")).ToList();
+            foreach (var progress in runs)
+            {
+                progress.StartProgressingAuto("Detecting..");
+                progress.Complete("Done", ActionStatus.Success);
+            }
+
+            Thread.Sleep(1200);
+
+            Assert.All(runs, progress => Assert.Equal(0, progress.PercentCompleted));
         }
     }
 }

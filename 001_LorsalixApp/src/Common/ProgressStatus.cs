@@ -29,6 +29,7 @@ namespace Lorsalix.App.Common
 		private bool _IsInterrupted;
 		private ActionStatus _Result;
 		private double? _ProgressIncrement;
+		private double _ProgressValue;
 		private readonly RepetitiveTask _AutoIncrementTask;
 
 		public ProgressStatus() : this("") { }
@@ -50,6 +51,13 @@ namespace Lorsalix.App.Common
 					// Lock happens here.
 					lock (_SyncRoot)
 					{
+						// A step that waited on the lock while Complete stopped the task adds
+						// nothing.
+						if (!_AutoIncrementTask.Running)
+						{
+							return;
+						}
+
 						var updatedValue = _PercentCompleted + IncrementValue;
 						// Goes through the property so the change is raised. The lock is
 						// re-entrant, so the setter can take it again on this thread.
@@ -270,9 +278,10 @@ namespace Lorsalix.App.Common
 				Status = status;
 				if (_ProgressIncrement.HasValue)
 				{
-					// The cast drops the fraction on every step, so the losses add up. With 3
-					// steps the value goes 0, 33, 66, 99, not 100.
-					PercentCompleted = (int)(PercentCompleted + _ProgressIncrement.Value);
+					// The exact value is kept apart, so no fraction is lost between steps. With 3
+					// steps the value goes 0, 33, 67, 100.
+					_ProgressValue += _ProgressIncrement.Value;
+					PercentCompleted = (int)Math.Round(_ProgressValue);
 				}
 			}
 		}
@@ -292,6 +301,7 @@ namespace Lorsalix.App.Common
 
 				Status = status;
 				PercentCompleted = percentCompleted;
+				_ProgressValue = percentCompleted;
 				IsProgressing = true;
 
 				// Zero steps means no step advancing; UpdateAndAdvance then changes only the
@@ -357,14 +367,15 @@ namespace Lorsalix.App.Common
 			// Lock happens here.
 			lock (_SyncRoot)
 			{
+				// Cleared first, because the Status setter ignores writes while interrupted.
+				IsInterrupted = false;
+
 				Status = string.Empty;
 				IsProgressing = false;
 
 				PercentCompleted = MinProgressValue;
 
 				_AutoIncrementTask.Stop();
-
-				IsInterrupted = false;
 
 				Result = result;
 			}

@@ -36,13 +36,14 @@ namespace Lorsalix.App.Common
 
         public void Start(bool immediate = true)
         {
+            // Allow to run. Set before the pool task, so that a Stop made before it runs keeps
+            // the timer off.
+            Running = true;
+
             // The immediate run and the enabling of the timer happen on a pool thread, after Start
             // has returned.
             Task.Factory.StartNew(() =>
                 {
-                    // Allow to run 
-                    Running = true;
-
                     // Special case: Execute the task immediately and start timer only after successful execution.
                     var success = true;
                     // Skipped when the timer is already enabled, so a repeated Start adds no extra

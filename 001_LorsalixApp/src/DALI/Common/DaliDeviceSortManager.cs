@@ -115,6 +115,9 @@ namespace Lorsalix.App.DALI.Common
                 {
                     if (_DeviceManager == null)
                     {
+                        // Released first, so that later sorts are not silently ignored.
+                        IsSorting = false;
+                        Unlock();
                         throw new ArgumentNullException("deviceManager");
                     }
                 }
@@ -129,6 +132,10 @@ namespace Lorsalix.App.DALI.Common
 
         protected void Finished(bool success = true)
         {
+            // A run that StopSort has ended is cancelled, not passed, and StopSort has already
+            // released its lock.
+            bool stopped = !IsSorting;
+            success = success && !stopped;
             string message = success ? "Addressing completed" : "Addressing failed or cancelled";
             _TestResult.Complete(message, success ? ActionStatus.Success : ActionStatus.Fail);
 
@@ -137,7 +144,10 @@ namespace Lorsalix.App.DALI.Common
             _MessageService.ShowEmpty();
             NotifyOnDeviceSortCompleted(success, message);
             IsSorting = false;
-            Unlock();
+            if (!stopped)
+            {
+                Unlock();
+            }
 
             AppLoggerService.DefaultService.Debug($"Sort completed. Success: {success}. Message: {message}.");
         }
@@ -174,7 +184,9 @@ namespace Lorsalix.App.DALI.Common
                 if(ShouldKeepOriginalAddresses)
                 {
                     AppLoggerService.DefaultService.Debug($"Non-identifiable device! Skipping device '{_CurrentTargetAddress:00}' during sorting..");
-                    SkipCurrentTargetAddress();
+                    // Only the target moves on; SkipCurrentTargetAddress would call back here
+                    // without end.
+                    _CurrentTargetAddress = GetNextTargetAddress();
                 }
 
                 string message = $"{TotalDevicesSorted} of {_TotalDevices} device addressed";

@@ -18,7 +18,7 @@ namespace Lorsalix.App.IO.Common
 
         int FirmwareRevision { get; set; }
 
-        int? Gtin { get; set; }
+        long? Gtin { get; set; }
 
         bool IsMaster { get; set; }
 

@@ -19,7 +19,7 @@ namespace Lorsalix.App.IO.Cyvetia
         protected short _Line;
         protected int _DeviceType;
         protected int _FirmwareRevision;
-        protected int? _Gtin;
+        protected long? _Gtin;
         protected bool _IsMaster;
         protected SwitchSlaveType _SlaveType;
 
@@ -143,7 +143,7 @@ namespace Lorsalix.App.IO.Cyvetia
         /// <value>
         /// The GTIN.
         /// </value>
-        public int? Gtin
+        public long? Gtin
         {
             get => _Gtin;
             set 

@@ -109,6 +109,9 @@ namespace Lorsalix.App.IO.Helper
             }
             else
             {
+                // A flash left running by an earlier identify would flash this device instead.
+                _FlashIdentificationTask.Stop();
+
                 // Reads _IdentifiedDevice, which Identify has just set to this same device.
                 _CommM3.ECGSwitchBallast((byte)_IdentifiedDevice.Line, (byte)_IdentifiedDevice.Address, Actions.CMD_RECALL_MAX);
             }
@@ -120,13 +123,15 @@ namespace Lorsalix.App.IO.Helper
         private void DoFlashIdentification()
         {
             // EndIdentify clears the device before it stops the task, so a step that is already
-            // due sends nothing.
-            if (this._IdentifiedDevice != null)
+            // due sends nothing. The device is read once, since EndIdentify may run on another
+            // thread.
+            var device = this._IdentifiedDevice;
+            if (device != null)
             {
                 byte value = (byte)(_FlashIsOn ? Actions.CMD_OFF : Actions.CMD_RECALL_MAX); //either ON or OFF
                 _FlashIsOn = !_FlashIsOn;
 
-                _CommM3.ECGSwitchBallast((byte)_IdentifiedDevice.Line, (byte)_IdentifiedDevice.Address, value);
+                _CommM3.ECGSwitchBallast((byte)device.Line, (byte)device.Address, value);
 
             }
         }

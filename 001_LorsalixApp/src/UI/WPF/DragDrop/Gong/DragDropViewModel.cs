@@ -66,7 +66,7 @@ namespace Lorsalix.App.UI.WPF.DragDrop.Gong
         {
             if (this.OnDragOver != null)
             {
-                var conditionInfo = new DropCondition(dropInfo, this.Source, DragConditionInfo);
+                var conditionInfo = new DropCondition(dropInfo, this.DropDestination, DragConditionInfo);
                 OnDragOver(conditionInfo);
             }
         }
@@ -75,7 +75,7 @@ namespace Lorsalix.App.UI.WPF.DragDrop.Gong
         {
             if (this.OnDrop != null)
             {
-                var conditionInfo = new DropCondition(dropInfo, this.Source, DragConditionInfo);
+                var conditionInfo = new DropCondition(dropInfo, this.DropDestination, DragConditionInfo);
                 OnDrop(conditionInfo);
             }
         }
