@@ -740,16 +740,17 @@ namespace TelveLix
 
             fRange = fRange / 65535;
 
-            // The LSB is read from 200 + Profile, as the write method uses. The MSB is read four
-            // commands above that.
+            // Both bytes are read from 200 + Profile, as the write method stores them: the byte
+            // select comes before each query, so the LSB comes first and then the MSB.
 
             fTargetLux = 0;
+            _Mode3.enhancedSet(_Line, 199, bAddress, 222, 0, false);
             if (_Mode3.enhancedQuery(_Line, 254, bAddress, 222, bCmd, out byteArray))
             {
                 fTargetLux = byteArray[3];
             }
 
-            bCmd += 4;
+            _Mode3.enhancedSet(_Line, 199, bAddress, 222, 1, false);
             if (_Mode3.enhancedQuery(_Line, 254, bAddress, 222, bCmd, out byteArray))
             {
                 // If the MSB read fails, byteValueMSB stays zero and the LSB read above is
@@ -1535,11 +1536,11 @@ namespace TelveLix
             _Mode3.enhancedSet(_Line, 0x5e, bAddress, 221, btySlaveType, true);
         }
 
-        public int QueryGTIN(byte bAddress)
+        public long QueryGTIN(byte bAddress)
         {
             bool bPassed = false;
             int intTrial = 0;
-            int intGtin = 0;
+            long intGtin = 0;
 
             // Each try reselects the bank and address before reading, so a retry starts again from
             // the first byte. Up to three tries are made; the post-increment counts the try before
@@ -1560,7 +1561,7 @@ namespace TelveLix
 
         }
 
-        private bool TryQueryGTIN(byte bAddress, out int gtin)
+        private bool TryQueryGTIN(byte bAddress, out long gtin)
         {
             // Select memory bank 0
             byte byteCmd = 0x9D;
@@ -1572,7 +1573,8 @@ namespace TelveLix
             byteCmd = 0x9E;
             _Mode3.enhancedSet(_Line, byteCmd, bAddress, 221, 0x03, true);
 
-            byte[] byteArray = new byte[6];
+            // Eight bytes, so that the six read fill the low ones of a long.
+            byte[] byteArray = new byte[8];
             byte[] btResult;
 
             // Six bytes are read most significant first into indexes 5 down to 0. The loop stops
@@ -1590,9 +1592,8 @@ namespace TelveLix
                 }
             }
 
-            // Only the low four of the six bytes reach the int, so the two most significant bytes
-            // read are dropped; a value above int.MaxValue in those four bytes comes out negative.
-            gtin = BitConverter.ToInt32(byteArray, 0);
+            // All six bytes read reach the long; the two above them stay zero.
+            gtin = BitConverter.ToInt64(byteArray, 0);
 
             return bPassed;
         }

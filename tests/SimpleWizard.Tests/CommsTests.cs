@@ -67,6 +67,7 @@ namespace SimpleWizard.Tests
             _Comms.SensorTargetsWrite(9, 0, true, 0x84, 0xFF, 0x03, 0x05);
             _Comms.SensorLuxTwiligthOnTargetWrite(9, 200);
             _Comms.SensorLuxTwiligthOffTargetWrite(9, 333);
+            _Comms.SensorPELuxTargetWrite(9, 1, 1000, 500);
 
             Assert.Equal(3, _Comms.SensorModeRead(9, true, 0));
             Assert.Equal(1, _Comms.SensorIdleOffRead(9, true, 0));
@@ -89,6 +90,9 @@ namespace SimpleWizard.Tests
             _Comms.SensorLuxTwiligthOffRead(9, out off);
             Assert.Equal(200f, on);
             Assert.Equal(333f, off);
+            float target;
+            _Comms.SensorPELuxTargeRead(9, 1, 1000, out target);
+            Assert.Equal(500f, target, 0.1f);
         }
 
         [Fact]
@@ -99,6 +103,8 @@ namespace SimpleWizard.Tests
             device.SetVersion(2, 6);
 
             Assert.Equal(46204004, _Comms.QueryGTIN(5));
+            _Ps.AddControlDevice(1, 0xB5, 6).Gtin = 406217201234; // a 12-digit GTIN
+            Assert.Equal(406217201234, _Comms.QueryGTIN(6));
             byte low, high;
             Assert.True(_Comms.GetVersion(5, out low, out high));
             Assert.Equal(new byte[] { 6, 2 }, new[] { low, high });
