@@ -82,6 +82,9 @@ namespace SimpleWizard.Applications.Logic
 
             if (_DeviceManager == null)
             {
+                // Released first, so that later sorts are not silently ignored.
+                IsSorting = false;
+                Unlock();
                 throw new ArgumentNullException("deviceManager");
             }
 
@@ -117,6 +120,10 @@ namespace SimpleWizard.Applications.Logic
 
         protected void Finished(bool success = true)
         {
+            // A run that StopSort has ended is cancelled, not passed, and StopSort has already
+            // released its lock.
+            bool stopped = !IsSorting;
+            success = success && !stopped;
             string logMessage = success ? "Addressing completed" : "Addressing failed or cancelled";
 
             _TestResult.Complete(logMessage, success ? ActionStatus.Pass : ActionStatus.Fail);
@@ -125,7 +132,10 @@ namespace SimpleWizard.Applications.Logic
 
             IsSorting = false;
 
-            Unlock();
+            if (!stopped)
+            {
+                Unlock();
+            }
         }
 
         public void StopSort()
