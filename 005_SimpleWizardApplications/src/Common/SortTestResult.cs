@@ -17,9 +17,7 @@ namespace SimpleWizard.Applications.Common
             }
             set
             {
-                // While the backing field is still Unknown, which is its default, no assignment
-                // takes effect, so TargetLine stays Unknown.
-                if (_TargetLine != DaliLine.Unknown && _TargetLine != value)
+                if (_TargetLine != value)
                 {
                     _TargetLine = value;
                     SendPropertyChanged(() => TargetLine);

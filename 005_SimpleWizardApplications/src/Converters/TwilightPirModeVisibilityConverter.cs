@@ -6,8 +6,7 @@ using Lorsalix.App.IO.Common;
 namespace SimpleWizard.Applications.Converters
 {
 		/// <summary>
-		/// Visible only for type 183 sensors whose firmware revision has major at least 2 and minor
-		/// at least 6.
+		/// Visible only for type 183 sensors whose firmware revision is 2.6 or later.
 		/// </summary>
 		public class TwilightPirModeVisibilityConverter : IValueConverter
 		{
@@ -27,11 +26,10 @@ namespace SimpleWizard.Applications.Converters
 						var majorRevision = sensor.FirmwareRevision/256;
 						var minorRevision = sensor.FirmwareRevision - majorRevision*256;
 
-						// The minor check applies to every major from 2 up, so 3.0 to 3.5 stay
-						// hidden while 2.6 shows.
+						// The minor check applies to major 2 only, so 2.6 and every 3.x show.
 						if(majorRevision >= 2)
 						{
-								if (minorRevision >= 6)
+								if (majorRevision > 2 || minorRevision >= 6)
 								{
 										return Visibility.Visible;
 								}

@@ -46,26 +46,29 @@ namespace SimpleWizard.Applications.Logic
             // The registry view is picked by OS bitness so a 32-bit process on 64-bit Windows
             // reads the native hive rather than the redirected one.
             var rv = (Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-            var regBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, rv);
+            // Both handles are released when the value has been read.
+            using (var regBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, rv))
             // OpenSubKey returns null when the subkey is absent, so the GetValue call below then
             // throws NullReferenceException rather than returning null.
-            regBaseKey = regBaseKey.OpenSubKey(subkey, false); //default false
+            using (var regSubKey = regBaseKey.OpenSubKey(subkey, false)) //default false
+            {
+                object o = regSubKey.GetValue(property);
 
-            object o = regBaseKey.GetValue(property);
-
-            return o;
+                return o;
+            }
         }
         private static void setHKLMKeyValue(string subkey, string property, object value) {
 
             var rv = (Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-            var regBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, rv);
+            // Both handles are released, also when the write throws.
+            using (var regBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, rv))
             // Opening for write needs admin rights; without them this throws before any value is
             // set.
-            regBaseKey = regBaseKey.OpenSubKey(subkey, true);
-            regBaseKey.SetValue(property, value);
-            regBaseKey.Flush();
-            if (regBaseKey != null)
-                regBaseKey.Close();
+            using (var regSubKey = regBaseKey.OpenSubKey(subkey, true))
+            {
+                regSubKey.SetValue(property, value);
+                regSubKey.Flush();
+            }
            
 
         }
@@ -75,10 +78,12 @@ namespace SimpleWizard.Applications.Logic
 
             try {
                 var rv = (Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-                var regBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, rv);
                 // Success here only means the subkey opened writable (or was absent, giving null);
-                // no value is written.
-                regBaseKey = regBaseKey.OpenSubKey(subkey, true);
+                // no value is written, and both handles are released at once.
+                using (var regBaseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, rv))
+                using (regBaseKey.OpenSubKey(subkey, true))
+                {
+                }
             }
 
             catch (Exception)
@@ -214,14 +219,15 @@ namespace SimpleWizard.Applications.Logic
 
         public void InvokeNativeDialog() {
 
-            var process = new Process
+            // Disposing releases only this handle; the dialog keeps running.
+            using (var process = new Process
             {
                 EnableRaisingEvents = false,
                 StartInfo = { FileName = "systempropertiesremote.exe", UseShellExecute = true }
-            };
-
-
-            process.Start();
+            })
+            {
+                process.Start();
+            }
         }
 
 

@@ -281,6 +281,9 @@ namespace SimpleWizard.Applications.Logic
             catch (Exception ex)
             {
                 AppLoggerService.DefaultService.Error("Error on Scan()", ex);
+                // The caller waits for the completion event, so a failed scan completes too.
+                testResult.Complete("Scan failed", ActionStatus.Failure);
+                MarkAsCompleted(testResult);
             }
         }
 
@@ -427,10 +430,9 @@ namespace SimpleWizard.Applications.Logic
                             newDevice.SlaveType = (SwitchSlaveType)_cyvetiaComms.QueryEnhancedSlaveType((byte)newDevice.Address);
                             // The slave object is created without the switch count check, so it is
                             // always a plain switch with no GTIN. It shares the master's address,
-                            // slave type and firmware revision. Note that IsExtended is set on the
-                            // master here, not on the slave.
+                            // slave type and firmware revision, and is extended like the master.
                             ICyvetiaDevice slaveDevice = this.CreateEnhancedDevice(address, selectedLine, deviceType, false);
-                            newDevice.IsExtended = true;
+                            slaveDevice.IsExtended = true;
                             slaveDevice.IsMaster = false;
                             slaveDevice.SlaveType = newDevice.SlaveType;
                             slaveDevice.FirmwareRevision = newDevice.FirmwareRevision;

@@ -22,19 +22,20 @@ namespace SimpleWizard.Applications.Logic
 		{
 			if (TryLock())
 			{
+				// (re)initiate cancellation, before the task, so that a stop made at once cancels
+				// this check
+				if (_CancelTokenSource != null)
+				{
+					_CancelTokenSource.Dispose();
+				}
+				_CancelTokenSource = new CancellationTokenSource();
+				_CancelToken = _CancelTokenSource.Token;
+
 				Task.Factory.StartNew(new Action(() =>
 				{
-					// (re)initiate cancellation
-					if (_CancelTokenSource != null)
-					{
-						_CancelTokenSource.Dispose();
-					}
-					_CancelTokenSource = new CancellationTokenSource();
-					_CancelToken = _CancelTokenSource.Token;
-
-					// The token is read when this line runs, after the fresh source above has been
-					// assigned.
-					_Task = Task.Factory.StartNew(() => CheckCommunication(testResult, _CancelToken), _CancelToken);
+					// No token is passed, so the check always runs: it reports a stop made before
+					// it starts and releases the lock.
+					_Task = Task.Factory.StartNew(() => CheckCommunication(testResult, _CancelToken));
 				}));
 			}
 		}

@@ -49,8 +49,9 @@ namespace SimpleWizard.Applications.Logic
 
         public void StopTestPhysicalWiring()
         {
-            // Halts only if the lock can be taken, i.e. once the start task has already released
-            // it.
+            // Waits for the start task, so that a stop made while it still holds the lock halts
+            // the cycles too. Halts only if the lock can be taken.
+            _Task?.Wait();
             if (TryLock())
             {
                 try

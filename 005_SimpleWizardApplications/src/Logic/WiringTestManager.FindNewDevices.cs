@@ -158,23 +158,32 @@ namespace SimpleWizard.Applications.Logic
 				}
 
 				// The inner task is added to the bag so StopFindNewDevices waits for it; errors
-				// inside it are not caught by this try.
-				_Task = Task.Factory.StartNew(() =>
+				// inside it are reported by its own catch. It is kept in a local, since the outer
+				// task of StartFindNewDevices is still being stored in _Task.
+				var lineTask = Task.Factory.StartNew(() =>
 				{
-					testResult.StartProgressingAuto("Processing..");
-
-					// Clear line
-					if (clearExistingLine)
+					try
 					{
-						testResult.CurrentProgressStatus.Status = "Clearing current addresses and configurations..";
-						ClearLine(line, cancelToken);
-					}
+						testResult.StartProgressingAuto("Processing..");
 
-					// Initiate full address searching process for the chosen line
-					testResult.CurrentProgressStatus.Status = "Addressing line..";
-					InitiateFindNewDevices(line, testResult, cancelToken, bothLines);
+						// Clear line
+						if (clearExistingLine)
+						{
+							testResult.CurrentProgressStatus.Status = "Clearing current addresses and configurations..";
+							ClearLine(line, cancelToken);
+						}
+
+						// Initiate full address searching process for the chosen line
+						testResult.CurrentProgressStatus.Status = "Addressing line..";
+						InitiateFindNewDevices(line, testResult, cancelToken, bothLines);
+					}
+					catch (Exception e)
+					{
+						AppLoggerService.DefaultService.Error("Error on FindNewDevices()", e);
+						MarkAsFailed("Unknown error on find new devices", testResult, line, bothLines);
+					}
 				}, cancelToken);
-				_WiringTestTasks.Add(_Task);
+				_WiringTestTasks.Add(lineTask);
 			}
 			catch (Exception e)
 			{

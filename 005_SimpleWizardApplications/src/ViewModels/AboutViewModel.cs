@@ -198,9 +198,11 @@ namespace SimpleWizard.Applications.ViewModels
             string OSString = "";
             int OSArchitecture = 0;
 
+            ManagementObjectCollection results = null;
             try
             {
-                foreach (ManagementObject os in searcher.Get())
+                results = searcher.Get();
+                foreach (ManagementObject os in results)
                 {
                     object val = os.GetPropertyValue("Caption");
                     if (val != null)
@@ -234,9 +236,19 @@ namespace SimpleWizard.Applications.ViewModels
                         }
                         catch (Exception) { }
                     }
+                    os.Dispose();
                 }
             }
             catch (Exception) { }
+            finally
+            {
+                // The WMI handles are released now, not at finalization.
+                if (results != null)
+                {
+                    results.Dispose();
+                }
+                searcher.Dispose();
+            }
 
             // failed to read from WMI so will just have to guess
             if (OSString == "")

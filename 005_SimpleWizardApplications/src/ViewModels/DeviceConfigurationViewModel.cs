@@ -1217,6 +1217,7 @@ namespace SimpleWizard.Applications.ViewModels
 
         private void DoReport()
         {
+            bool reportGenerated = false;
             try
             {
                 IsWorking = true;
@@ -1390,6 +1391,7 @@ namespace SimpleWizard.Applications.ViewModels
                 // default PDF viewer.
                 var fileName = "SimpleWizard-Report-" + now.ToString( "yyyy-MM-dd-HH-mm-ss" ) + ".pdf";
                 doc.Save( fileName );
+                reportGenerated = true;
                 Process.Start( new ProcessStartInfo( fileName ) { UseShellExecute = true } );
             }
             catch ( Exception ex )
@@ -1399,8 +1401,15 @@ namespace SimpleWizard.Applications.ViewModels
             finally
             {
                 // Runs even after an error or the "no device" return, so the progress UI is always
-                // closed and IsWorking is always reset.
-                Result.CurrentProgressStatus.Complete( "Report generated", ActionStatus.Successful );
+                // closed and IsWorking is always reset; only a saved report counts as generated.
+                if ( reportGenerated )
+                {
+                    Result.CurrentProgressStatus.Complete( "Report generated", ActionStatus.Successful );
+                }
+                else
+                {
+                    Result.CurrentProgressStatus.Complete( "Report not generated", ActionStatus.Failure );
+                }
 
                 IsWorking = false;
             }

@@ -87,11 +87,12 @@ namespace SimpleWizard.Applications.ViewModels
                 if (_editorMode != value)
                 {
                     _editorMode = value;
-                    // FadeText and MinValue depend on the mode but get no notification here, so
-                    // they refresh only when FadeValue changes.
+                    // FadeText and MinValue depend on the mode, so they are announced too.
                     RaisePropertyChanged(() => EditorMode);
                     RaisePropertyChanged(() => IsFadeTimeMode);
                     RaisePropertyChanged(() => IsFadeRateMode);
+                    RaisePropertyChanged(() => FadeText);
+                    RaisePropertyChanged(() => MinValue);
                 }
             }
         }

@@ -82,7 +82,8 @@ namespace SimpleWizard.Applications.ViewModels
         {
             if (mainWindow.WindowState == WindowState.Maximized)
             {
-                self.Left = mainWindow.Width - self.Width - 25d;
+                // Width holds the restore size while maximised; ActualWidth is the size shown.
+                self.Left = mainWindow.ActualWidth - self.Width - 25d;
                 self.Top = 60.0;
             }
             else
@@ -108,6 +109,10 @@ namespace SimpleWizard.Applications.ViewModels
 
         public void Close()
         {
+            // The main window handlers are detached, as in CloseWindow.
+            Window mainWindow = (Window)ViewModelFactory.DefaultInstance.MainView;
+            mainWindow.SizeChanged -= new SizeChangedEventHandler(MainWindowSizeChanged);
+            mainWindow.LocationChanged -= new System.EventHandler(MainWindowLocationChanged);
             ViewCore.Close();
         }
 

@@ -189,6 +189,8 @@ namespace SimpleWizard.Applications.ViewModels
 			Window thewindow = param as Window;
 			if (thewindow != null)
 			{
+				// Show starts the timer again.
+				StopRefreshTimer();
 				thewindow.Hide();
 			}
 		}
@@ -224,7 +226,7 @@ namespace SimpleWizard.Applications.ViewModels
 
 		private void StopRefreshTimer()
 		{
-			// Only Close stops the timer; hiding the window through CloseWindow leaves it running.
+			// Close and CloseWindow stop the timer; Show starts it again.
 			_RefreshTimer.Stop();
 		}
 

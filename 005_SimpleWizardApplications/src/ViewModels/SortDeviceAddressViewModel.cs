@@ -433,21 +433,21 @@ namespace SimpleWizard.Applications.ViewModels
                                               else
                                               {
                                                   SortSingleLine(DaliLine.A);
-                                                  // Line B is sorted only if line A was not stopped.
-                                                  // Stop sets the state to NotStarted, so a stopped
-                                                  // run does not go on to B.
+                                                  //delay 1 second to wait sortManager finish cleaning up messages
+                                                  Thread.Sleep(1000);
+                                                  // Line B is sorted only if line A was not stopped,
+                                                  // also during the pause. Stop sets the state to
+                                                  // Stopping, so a stopped run does not go on to B.
                                                   if (
                                                       !(_CurrentOperationState == OperationState.NotStarted ||
                                                         _CurrentOperationState == OperationState.Stopping ||
                                                         _CurrentOperationState == OperationState.Stopped))
                                                   {
-                                                      //delay 1 second to wait sortManager finish cleaning up messages
-                                                      Thread.Sleep(1000);
                                                       SortSingleLine(DaliLine.B);
                                                   }
                                               }
                                               // The state is set to Completed even after a Stop,
-                                              // which enables Sort again.
+                                              // which enables Sort again once this task ends.
                                               CurrentOperationState = OperationState.Completed;
                                           });
             }
@@ -541,9 +541,10 @@ namespace SimpleWizard.Applications.ViewModels
         /// </param>
         private void Stop(object param)
         {
-            // Stop uses the sort manager to halt the sort, then sets the state to NotStarted.
+            // Stop uses the sort manager to halt the sort, then sets the state to Stopping; the
+            // sort task sets Completed when it ends, so no new sort starts before that.
             _DialViewModel.SortManager.StopSort();
-            CurrentOperationState = OperationState.NotStarted;
+            CurrentOperationState = OperationState.Stopping;
         }
 
         /// <summary>

@@ -182,8 +182,9 @@ namespace SimpleWizard.Applications.ViewModels
                     base.RaisePropertyChanged(() => this.EditedDeviceDisplay);
 
                     // A slave display edits the slave part of the device: the switch's slave, or a
-                    // sensor's switch. A slave that is neither keeps the previous EditedSwitch.
-                    if (EditedDeviceDisplay.IsSlave)
+                    // sensor's switch. A slave that is neither keeps the previous EditedSwitch; no
+                    // display edits no switch.
+                    if (EditedDeviceDisplay != null && EditedDeviceDisplay.IsSlave)
                     {
                         ICyvetiaSwitch ms = EditedDeviceDisplay.Device as ICyvetiaSwitch;
                         if (ms != null)
@@ -200,7 +201,7 @@ namespace SimpleWizard.Applications.ViewModels
                         
                     }
                     else
-                        EditedSwitch = EditedDeviceDisplay.Device as ICyvetiaSwitch;
+                        EditedSwitch = EditedDeviceDisplay?.Device as ICyvetiaSwitch;
                 }
             }
         }
@@ -828,6 +829,9 @@ namespace SimpleWizard.Applications.ViewModels
                 // Assumes the previous switch has at least one profile; an empty Profiles list
                 // would throw here.
                 base.RemoveWeakEventListener(previousSwitch.Profiles[0] as INotifyPropertyChanged, this.OnEditedSwitchProfilePropertyChanged);
+                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[0] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
+                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[1] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
+                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[2] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
             }
 
             if (currentSwitch != null)
@@ -835,7 +839,7 @@ namespace SimpleWizard.Applications.ViewModels
                 // Linkages to the current switch
                 base.AddWeakEventListener(currentSwitch.Profiles[0] as INotifyPropertyChanged, this.OnEditedSwitchProfilePropertyChanged);
                 // Only actions 0 to 2 are watched, because the fourth press never gates another
-                // press. The previous switch's action listeners are not removed here.
+                // press.
                 base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[0] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
                 base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[1] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
                 base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[2] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);

@@ -301,13 +301,17 @@ namespace SimpleWizard.Applications.ViewModels
                 // Waits one second between Line A finishing and Line B starting. This blocks
                 // whichever thread raised ScanLinesCompleted for that second.
                 System.Threading.Thread.Sleep(1000);
-                System.Threading.Tasks.Task.Factory.StartNew(() =>
-                    {
-                        CurrentTestResult = _DiscoveryResult[DaliLine.LineB];
-                        CurrentTestResult.Reset();
-                        _DeviceMgr.StartScan(DaliLine.LineB, CurrentTestResult);
-                    });
-                return;
+                // A stop pressed during the pause leaves Line B unscanned.
+                if(_CurrentOperationState != OperationState.Stopping && _CurrentOperationState != OperationState.Stopped)
+                {
+                    System.Threading.Tasks.Task.Factory.StartNew(() =>
+                        {
+                            CurrentTestResult = _DiscoveryResult[DaliLine.LineB];
+                            CurrentTestResult.Reset();
+                            _DeviceMgr.StartScan(DaliLine.LineB, CurrentTestResult);
+                        });
+                    return;
+                }
             }
 
             // IsQualified was cleared when the scan began and is set again only by a successful

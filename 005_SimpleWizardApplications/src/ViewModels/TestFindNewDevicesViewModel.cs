@@ -177,11 +177,15 @@ namespace SimpleWizard.Applications.ViewModels
                 // Waits one second before Line B starts, blocking the thread that raised the
                 // completion event.
                 System.Threading.Thread.Sleep(1000);
-                _TestResults[DaliLine.LineB].Reset();
-                // Line B is started directly on the completing thread, reusing the current
-                // clear-addresses setting and the shared results dictionary.
-                _WiringTestMgr.StartFindNewDevices(DaliLine.LineB, _ShouldClearExistingAddresses, _TestResults);
-                return;
+                // A stop pressed during the pause leaves Line B unstarted.
+                if(_CurrentOperationState != OperationState.Stopping && _CurrentOperationState != OperationState.Stopped)
+                {
+                    _TestResults[DaliLine.LineB].Reset();
+                    // Line B is started directly on the completing thread, reusing the current
+                    // clear-addresses setting and the shared results dictionary.
+                    _WiringTestMgr.StartFindNewDevices(DaliLine.LineB, _ShouldClearExistingAddresses, _TestResults);
+                    return;
+                }
             }
 
             if(result.CurrentProgressStatus.Result == ActionStatus.Successful)

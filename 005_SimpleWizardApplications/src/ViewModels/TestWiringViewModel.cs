@@ -43,6 +43,10 @@ namespace SimpleWizard.Applications.ViewModels
         private string _ActionText;
         private string _StopActionText;
         private OperationState _CurrentOperationState;
+        /// <summary>
+        /// Held while a start checks and sets the state, so two quick presses start one run.
+        /// </summary>
+        private readonly object _TestStartLock = new object();
         private readonly IWiringTestManager _WiringTestMgr;
 
         #endregion
@@ -250,15 +254,18 @@ namespace SimpleWizard.Applications.ViewModels
             // its completion handlers then run away from the UI thread.
             Task.Factory.StartNew(() =>
                 {
-                    if (CanTest())
+                    lock (_TestStartLock)
                     {
-                        ResetAllTestResults();
-                        // Each run starts from the first phase, whatever phase the last run
-                        // stopped in.
-                        _CurrentPhase = WiringTestCheckList.Communication;
-                        CurrentOperationState = OperationState.Started;
-                        DoTest();
-                        UpdateCommandStates();
+                        if (CanTest())
+                        {
+                            ResetAllTestResults();
+                            // Each run starts from the first phase, whatever phase the last run
+                            // stopped in.
+                            _CurrentPhase = WiringTestCheckList.Communication;
+                            CurrentOperationState = OperationState.Started;
+                            DoTest();
+                            UpdateCommandStates();
+                        }
                     }
                 });
         }

@@ -154,6 +154,14 @@ namespace SimpleWizard.Applications.ViewModels
                     _CurrentViewModel = value;
                     RaisePropertyChanged(() => CurrentViewModel);
 
+                    // An empty stage list leaves no page to show.
+                    if (_CurrentViewModel == null)
+                    {
+                        CurrentView = null;
+                        UpdateCommandStates();
+                        return;
+                    }
+
                     // this way, the class will be able to receive event raised by the views and modify
                     // behavior of the the class accordingly
                     ViewModelFactory.DefaultInstance.MainViewModelInstance.NavigationStepVm.CurrentStepTitle = _CurrentViewModel.StepTitle;
@@ -161,8 +169,7 @@ namespace SimpleWizard.Applications.ViewModels
                     // add back event listener after change
                     AddWeakEventListener(_CurrentViewModel, OnViewModelPropertyChanged);
 
-                    // value must not be null, because its StepTitle and View are read here and
-                    // above.
+                    // value is not null here, so its StepTitle and View can be read here and above.
                     CurrentView = _CurrentViewModel.View;
                     UpdateCommandStates();
 
@@ -252,6 +259,8 @@ namespace SimpleWizard.Applications.ViewModels
         {
             CommandHelper.RaiseCanExecuteChanged(_NavigateNextCommand);
             CommandHelper.RaiseCanExecuteChanged(_NavigatePreviousCommand);
+            // Each page has its own help topic.
+            CommandHelper.RaiseCanExecuteChanged(_HelpCommand);
         }
         #endregion
         
@@ -266,6 +275,10 @@ namespace SimpleWizard.Applications.ViewModels
             var viewModels = _StageViewModels.Values.ToList();
             foreach (INavigableViewModel viewModel in viewModels)
             {
+                // Links from an earlier chain are cleared, so the first keeps no previous and the
+                // last no next.
+                viewModel.PreviousViewModel = null;
+                viewModel.NextViewModel = null;
                 if (previous != null)
                 {
                     // Each view model gets its previous and next links set in turn. The first has
