@@ -1,3 +1,4 @@
+using Lorsalix.App.DALI.Common;
 using Lorsalix.App.IO.Common;
 
 namespace Lorsalix.App.App_Component
@@ -40,8 +41,8 @@ namespace Lorsalix.App.App_Component
         /// <summary>
         /// Uses slot 1 (press) and slot 3 (long press) only.
         /// </summary>
-        public static readonly ActionSet DimmerButtonOnUp = new ActionSet("On / Up", 5, 255, 1, 255);
-        public static readonly ActionSet DimmerButtonOffDown = new ActionSet("Off / Down", 0, 255, 2, 255);
+        public static readonly ActionSet DimmerButtonOnUp = new ActionSet("On / Up", 5, ActionTag.NoPress, 1, ActionTag.NoPress);
+        public static readonly ActionSet DimmerButtonOffDown = new ActionSet("Off / Down", 0, ActionTag.NoPress, 2, ActionTag.NoPress);
         #endregion
     }
 }

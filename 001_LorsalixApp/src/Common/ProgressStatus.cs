@@ -334,7 +334,7 @@ namespace Lorsalix.App.Common
 
 				_ProgressIncrement = null;
 				// Reset before starting the timer. The immediate first run then shows 20.
-				PercentCompleted = 0;
+				PercentCompleted = MinProgressValue;
 
 				// Start returns at once; the first increment happens on a worker thread.
 				_AutoIncrementTask.Start(immediate: true);

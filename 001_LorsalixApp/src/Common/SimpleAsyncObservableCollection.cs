@@ -97,7 +97,7 @@ namespace Lorsalix.App.Common
 			NotifyCollectionChangedEventArgs ev = param as NotifyCollectionChangedEventArgs;
 			if(ev != null)
 			{
-				base.OnCollectionChanged((NotifyCollectionChangedEventArgs)param);
+				base.OnCollectionChanged(ev);
 			}
 		}
 

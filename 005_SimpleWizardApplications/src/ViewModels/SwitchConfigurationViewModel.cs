@@ -8,7 +8,7 @@ using System.Linq;
 using System.Windows.Input;
 using Lorsalix.App.App_Component;
 using Lorsalix.App.Common;
-using Lorsalix.App.da11;
+using Lorsalix.App.DALI;
 using Lorsalix.App.DALI.Common;
 using Lorsalix.App.IO.Common;
 using SimpleWizard.Applications.Common.Device;

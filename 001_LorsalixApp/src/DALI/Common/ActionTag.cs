@@ -65,7 +65,7 @@ namespace Lorsalix.App.DALI.Common {
         public static void GetActionOptions(int functionType, int index, out IList<ActionTag> actionTags,
             out int defaultActionValue, out string actionDescription, out bool isConfigurable) {
             actionTags = EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = NoPress;
             actionDescription = string.Empty;
             isConfigurable = true;
 
@@ -115,7 +115,7 @@ namespace Lorsalix.App.DALI.Common {
         protected static void GetActionOptionsAction(int index, out IList<ActionTag> actionTags,
             out int defaultActionValue, out string actionDescription) {
             actionTags = FullList;
-            defaultActionValue = 255;
+            defaultActionValue = NoPress;
             actionDescription = string.Empty;
 
             switch (index) {
@@ -143,7 +143,7 @@ namespace Lorsalix.App.DALI.Common {
         protected static void GetActionOptionsToggle(int index, out IList<ActionTag> actionTags,
             out int defaultActionValue, out string actionDescription) {
             actionTags = EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = NoPress;
             actionDescription = string.Empty;
 
             switch (index) {
@@ -161,7 +161,7 @@ namespace Lorsalix.App.DALI.Common {
                     // Input 3 draws from DeviceTypeList. There, id 1 is a custom entry labelled
                     // DeviceType, not the UP action that id 1 means in FullList.
                     actionTags = DeviceTypeList;
-                    defaultActionValue = 255;
+                    defaultActionValue = NoPress;
                     break;
                 case 4:
                     actionTags = EmptyList;
@@ -176,7 +176,7 @@ namespace Lorsalix.App.DALI.Common {
         protected static void GetActionOptionsDimmer(int index, out IList<ActionTag> actionTags,
             out int defaultActionValue, out string actionDescription) {
             actionTags = EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = NoPress;
             actionDescription = string.Empty;
 
             switch (index) {
@@ -206,7 +206,7 @@ namespace Lorsalix.App.DALI.Common {
         protected static void GetActionOptionsMaintained(int index, out IList<ActionTag> actionTags,
             out int defaultActionValue) {
             actionTags = EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = NoPress;
 
             switch (index) {
                 case 1:
@@ -232,7 +232,7 @@ namespace Lorsalix.App.DALI.Common {
         protected static void GetActionOptionsMemory(int index, out IList<ActionTag> actionTags,
             out int defaultActionValue, out string actionDescription) {
             actionTags = EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = NoPress;
             actionDescription = string.Empty;
 
             switch (index) {
@@ -266,7 +266,7 @@ namespace Lorsalix.App.DALI.Common {
         protected static void GetActionOptionsMaintainedSensor(int index, out IList<ActionTag> actionTags,
             out int defaultActionValue) {
             actionTags = EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = NoPress;
 
             switch (index) {
                 case 1:
@@ -287,7 +287,7 @@ namespace Lorsalix.App.DALI.Common {
         protected static void GetActionOptionsRotary(int index, out IList<ActionTag> actionTags,
             out int defaultActionValue) {
             actionTags = FullList;
-            defaultActionValue = 255;
+            defaultActionValue = NoPress;
 
             switch (index) {
                 case 1:
@@ -344,13 +344,13 @@ namespace Lorsalix.App.DALI.Common {
                 new ActionTag(145, "User Sequence 2"),
                 new ActionTag(CUSTOM_ACTION_ID, "Custom", true),
                 new ActionTag(254, "Nothing"),
-                new ActionTag(255, "Disabled")
+                new ActionTag(NoPress, "Disabled")
             };
 
             // IsCustom is set on id 1 here. This shows that IsCustom is not tied to
             // CUSTOM_ACTION_ID.
             _DeviceTypeList = new List<ActionTag> {
-                new ActionTag(255, "Disabled"),
+                new ActionTag(NoPress, "Disabled"),
                 new ActionTag(1, "DeviceType", true)
             };
 
@@ -375,7 +375,7 @@ namespace Lorsalix.App.DALI.Common {
                 new ActionTag(30, "GOTO SCENE15"),
                 new ActionTag(31, "GOTO SCENE16"),
                 new ActionTag(CUSTOM_ACTION_ID, "Custom", true),
-                new ActionTag(255, "Disabled")
+                new ActionTag(NoPress, "Disabled")
             };
 
             _DimmerOffList = new List<ActionTag> {
@@ -398,21 +398,21 @@ namespace Lorsalix.App.DALI.Common {
                 new ActionTag(30, "GOTO SCENE15"),
                 new ActionTag(31, "GOTO SCENE16"),
                 new ActionTag(CUSTOM_ACTION_ID, "Custom", true),
-                new ActionTag(255, "Disabled")
+                new ActionTag(NoPress, "Disabled")
             };
 
             _DimmerUpList = new List<ActionTag> {
                 new ActionTag(1, "UP"),
                 new ActionTag(3, "STEP UP"),
                 new ActionTag(CUSTOM_ACTION_ID, "Custom", true),
-                new ActionTag(255, "Disabled")
+                new ActionTag(NoPress, "Disabled")
             };
 
             _DimmerDownList = new List<ActionTag> {
                 new ActionTag(2, "DOWN"),
                 new ActionTag(4, "STEP DOWN"),
                 new ActionTag(CUSTOM_ACTION_ID, "Custom", true),
-                new ActionTag(255, "Disabled")
+                new ActionTag(NoPress, "Disabled")
             };
 
             // The order of entries is the order offered. GOTO SCENE16 (31) is placed first to
@@ -422,7 +422,7 @@ namespace Lorsalix.App.DALI.Common {
                 new ActionTag(5, "RECALL MAX"),
                 new ActionTag(6, "RECALL MIN"),
                 new ActionTag(CUSTOM_ACTION_ID, "Custom", true),
-                new ActionTag(255, "Disabled")
+                new ActionTag(NoPress, "Disabled")
             };
 
             // This is the full list plus ids 231 to 234 for turning the PIR and sensor off or on.
@@ -459,7 +459,7 @@ namespace Lorsalix.App.DALI.Common {
                 new ActionTag(234, "TURN ON SENSOR"),
                 new ActionTag(CUSTOM_ACTION_ID, "Custom", true),
                 new ActionTag(254, "Nothing"),
-                new ActionTag(255, "Disabled")
+                new ActionTag(NoPress, "Disabled")
             };
 
             // These ids follow a separate numbering from the button action codes. For example, 1

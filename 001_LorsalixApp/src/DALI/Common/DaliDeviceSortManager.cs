@@ -266,7 +266,7 @@ namespace Lorsalix.App.DALI.Common
         {
             // Blocks the calling thread for 500 ms. It runs once per halving and once at the end
             // of a sort or cancel.
-            _DeviceManager.SendCommand(255, 0);
+            _DeviceManager.SendCommand(DtiBroadcast.All, (byte)DtiCommands.Off);
             System.Threading.Thread.Sleep(500);
         }
 

@@ -15,13 +15,13 @@ namespace Lorsalix.App.DALI.Common
         /// <summary>
         /// Fixed at construction; IsOptional has no setter.
         /// </summary>
-        private readonly bool _BOptional;
+        private readonly bool _IsOptional;
         private Lorsalix.App.Common.IProgressStatus _CurrentProgressStatus;
 
         public DaliTestResult()
         {
             this._CurrentProgressStatus = new Lorsalix.App.Common.ProgressStatus();
-            this._BOptional = false;
+            this._IsOptional = false;
             // Every constructor starts selected. No change notification is raised for this
             // property.
             this.IsSelectedForOptional = true;
@@ -30,14 +30,14 @@ namespace Lorsalix.App.DALI.Common
         public DaliTestResult(string taskTitle)
         {
             this._CurrentProgressStatus = new Lorsalix.App.Common.ProgressStatus(taskTitle);
-            this._BOptional = false;
+            this._IsOptional = false;
             this.IsSelectedForOptional = true;
         }
 
         public DaliTestResult(string taskTitle, bool optional)
         {
             this._CurrentProgressStatus = new Lorsalix.App.Common.ProgressStatus(taskTitle);
-            this._BOptional = optional;
+            this._IsOptional = optional;
             this.IsSelectedForOptional = true;
         }
 
@@ -83,7 +83,7 @@ namespace Lorsalix.App.DALI.Common
         {
             get
             {
-                return _BOptional;
+                return _IsOptional;
             }
         }
 

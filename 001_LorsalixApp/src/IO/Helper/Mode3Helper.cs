@@ -92,12 +92,9 @@ namespace Lorsalix.App.IO.Helper
         /// <param name="identificationType">Type of the identification.</param>
         private void DoIdentify(ICyvetiaDevice device, DeviceIndentification identificationType, bool forceOnceOff = false, bool hideOthers = true)
         {
-            // Switching the whole line off first makes the chosen lamp stand out; it uses the same
-            // byte 0 as CMD_OFF.
+            // Switching the whole line off first makes the chosen lamp stand out.
             if(hideOthers)
-                _CommM3.ECGSwitchBroadcast((byte)device.Line, 0);
-
-            var deviceType = device.DeviceType;
+                _CommM3.ECGSwitchBroadcast((byte)device.Line, Actions.CMD_OFF);
 
             // Flashing starts from off, so the first step sends RECALL_MAX; forceOnceOff instead
             // gives one steady on.
@@ -128,7 +125,7 @@ namespace Lorsalix.App.IO.Helper
             var device = this._IdentifiedDevice;
             if (device != null)
             {
-                byte value = (byte)(_FlashIsOn ? Actions.CMD_OFF : Actions.CMD_RECALL_MAX); //either ON or OFF
+                byte value = _FlashIsOn ? Actions.CMD_OFF : Actions.CMD_RECALL_MAX; //either ON or OFF
                 _FlashIsOn = !_FlashIsOn;
 
                 _CommM3.ECGSwitchBallast((byte)device.Line, (byte)device.Address, value);

@@ -250,7 +250,7 @@ namespace Lorsalix.App.UI.WPF.DALI.ViewModels
             return _Answer;
         }
         #endregion
-        #region Protected Method 2
+        #region Screens
         protected void ShowYesNoScreen()
         {
             this.SortingState = DeviceSortingState.WaitingForOnOffConfirmation;

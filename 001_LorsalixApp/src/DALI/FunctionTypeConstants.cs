@@ -1,4 +1,4 @@
-namespace Lorsalix.App.da11
+namespace Lorsalix.App.DALI
 {
     /// <summary>
     /// Function type of a switch profile, as written to the device; the values are the function
