@@ -703,21 +703,21 @@ namespace TelveLix
         }
 
         //LEXNEB support
-        public void SensorPELuxTargetWrite(byte bAddress, byte Profile, int nLevel, float fTarget)
+        public void SensorPELuxTargetWrite(byte bAddress, byte Profile, int nRange, float fTarget)
         {
             byte cmd = (byte)(200 + Profile);
             byte byteDataLSB;
             byte byteDataMSB;
-            float fLevel = nLevel;
+            float fRange = nRange;
 
-            // nLevel is taken as a full scale over 65535 steps, so each raw step is worth nLevel /
-            // 65535 lux. With nLevel 1000 and fTarget 500, fLsb is about 32767.5, which gives MSB
+            // nRange is taken as a full scale over 65535 steps, so each raw step is worth nRange /
+            // 65535 lux. With nRange 1000 and fTarget 500, fLsb is about 32767.5, which gives MSB
             // 127 and LSB 255.
-            fLevel = fLevel / 65535;
-            float fLsb = fTarget / fLevel;
+            fRange = fRange / 65535;
+            float fLsb = fTarget / fRange;
 
             // The casts truncate, and a target above the full scale overflows the byte; a zero
-            // nLevel divides by zero, which gives infinity in float arithmetic.
+            // nRange divides by zero, which gives infinity in float arithmetic.
             byteDataMSB = (byte)(fLsb / 256);
             byteDataLSB = (byte)(fLsb - (byteDataMSB * 256));
 
@@ -946,7 +946,7 @@ namespace TelveLix
             _Mode3.enhancedSet(_Line, cmd, bAddress, 222, bRange, false);
         }
 
-        public void SensorPELuxTargeRead(byte bAddress, byte Profile, out byte btRange)
+        public void SensorPELuxRangeRead(byte bAddress, byte Profile, out byte btRange)
         {
             byte cmd = 253;
 
@@ -959,57 +959,57 @@ namespace TelveLix
             }
         }
 
-        public void SensorPEStepRateWrite(byte bAddress, byte bRange)
+        public void SensorPEStepRateWrite(byte bAddress, byte bStepRate)
         {
             byte cmd = 193;
-            _Mode3.enhancedSet(_Line, cmd, bAddress, 222, bRange, false);
+            _Mode3.enhancedSet(_Line, cmd, bAddress, 222, bStepRate, false);
         }
 
-        public void SensorPEStepRateRead(byte bAddress, out byte btRange)
+        public void SensorPEStepRateRead(byte bAddress, out byte btStepRate)
         {
             byte cmd = 193;
-            btRange = 0;
+            btStepRate = 0;
 
             byte[] byteArray;
             if (_Mode3.enhancedQuery(_Line, 254, bAddress, 222, cmd, out byteArray))
             {
-                btRange = byteArray[3];
+                btStepRate = byteArray[3];
             }
         }
 
-        public void SensorPELightActionTimeWrite(byte bAddress, byte bRange)
+        public void SensorPELightActionTimeWrite(byte bAddress, byte bActionTime)
         {
             byte cmd = 192;
-            _Mode3.enhancedSet(_Line, cmd, bAddress, 222, bRange, false);
+            _Mode3.enhancedSet(_Line, cmd, bAddress, 222, bActionTime, false);
         }
 
-        public void SensorPELightActionTimeRead(byte bAddress, out byte btRange)
+        public void SensorPELightActionTimeRead(byte bAddress, out byte btActionTime)
         {
             byte cmd = 192;
-            btRange = 0;
+            btActionTime = 0;
 
             byte[] byteArray;
             if (_Mode3.enhancedQuery(_Line, 254, bAddress, 222, cmd, out byteArray))
             {
-                btRange = byteArray[3];
+                btActionTime = byteArray[3];
             }
         }
 
-        public void SensorPELuxToleranceWrite(byte bAddress, byte bRange)
+        public void SensorPELuxToleranceWrite(byte bAddress, byte bTolerance)
         {
             byte cmd = 191;
-            _Mode3.enhancedSet(_Line, cmd, bAddress, 222, bRange, false);
+            _Mode3.enhancedSet(_Line, cmd, bAddress, 222, bTolerance, false);
         }
 
-        public void SensorPELuxToleranceRead(byte bAddress, out byte btRange)
+        public void SensorPELuxToleranceRead(byte bAddress, out byte btTolerance)
         {
             byte cmd = 191;
-            btRange = 0;
+            btTolerance = 0;
 
             byte[] byteArray;
             if (_Mode3.enhancedQuery(_Line, 254, bAddress, 222, cmd, out byteArray))
             {
-                btRange = byteArray[3];
+                btTolerance = byteArray[3];
             }
         }
 
@@ -1320,13 +1320,13 @@ namespace TelveLix
         public void SensorPEALLCWrite(byte bAddress, byte Target, byte byRatio)
         {
             // Target is counted from 1, so Target 1 maps to 0xF4. Target 0 gives 0xF3.
-            byte cmd = (Byte)(Convert.ToInt16(0xF4) + (Target - 1));
+            byte cmd = (byte)(0xF4 + (Target - 1));
             _Mode3.enhancedSet(_Line, cmd, bAddress, 222, byRatio, false);
         }
 
         public void SensorPEALLCRead(byte bAddress, byte Target, out byte byRatio)
         {
-            byte cmd = (Byte)(Convert.ToInt16(0xF4) + (Target - 1));
+            byte cmd = (byte)(0xF4 + (Target - 1));
             byRatio = 0;
 
             byte[] byteArray;
@@ -1451,7 +1451,7 @@ namespace TelveLix
 
         public bool GetVersion(byte bAddress, out byte btLow, out byte btHigh)
         {
-            bool byPassed = true;
+            bool bPassed = true;
             byte[] byteArray;
 
             // The version read starts at memory bank 0, offset 9. The order of these two sets must
@@ -1469,17 +1469,17 @@ namespace TelveLix
                 btHigh = byteArray[3];
             }
             else
-                byPassed = false;
+                bPassed = false;
 
             if (_Mode3.enhancedQuery(_Line, 0xc5, bAddress, 221, -2, out byteArray))
             {
                 btLow = byteArray[3];
             }
             else
-                byPassed = false;
+                bPassed = false;
 
             // Returns false if either read failed; a byte whose read failed stays zero.
-            return byPassed;
+            return bPassed;
         }
 
         public uint GetEnhancedSerialNumber(byte bAddress)
@@ -1540,14 +1540,14 @@ namespace TelveLix
         {
             bool bPassed = false;
             int intTrial = 0;
-            long intGtin = 0;
+            long gtin = 0;
 
             // Each try reselects the bank and address before reading, so a retry starts again from
             // the first byte. Up to three tries are made; the post-increment counts the try before
             // it runs.
             while ((!bPassed) && (intTrial++ < 3))
             {
-                bPassed = TryQueryGTIN(bAddress, out intGtin);
+                bPassed = TryQueryGTIN(bAddress, out gtin);
             }
 
             // Zero is returned for a failed read, so a device whose value is really zero cannot be
@@ -1557,7 +1557,7 @@ namespace TelveLix
                 return 0;
             }
 
-            return intGtin;
+            return gtin;
 
         }
 
