@@ -154,9 +154,9 @@ namespace SimpleWizard.Presentations.Views
             {
                 // Only a mode-3 serial connection is switched back before closing. Any other
                 // connection closes as it is.
-                Mode3serial.PSmodethree commSwitch = WizardHelper.DefaultCommM3 as Mode3serial.PSmodethree;
-                if (commSwitch != null)
-                    commSwitch.SwitchMode3To1();
+                Mode3serial.PSmodethree psM3 = WizardHelper.DefaultCommM3 as Mode3serial.PSmodethree;
+                if (psM3 != null)
+                    psM3.SwitchMode3To1();
 
                 Close();
             }
