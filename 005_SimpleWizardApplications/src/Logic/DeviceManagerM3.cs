@@ -118,7 +118,7 @@ namespace SimpleWizard.Applications.Logic
         public void SendCommand(byte address, byte command)
         {
             // Address 255 selects a broadcast to every device on the line instead of one ballast.
-            if (address == 255)
+            if (address == DtiBroadcast.All)
             {
                 _CommsM3.ECGSwitchBroadcast((byte)Line, command);
             }

@@ -331,13 +331,13 @@ namespace SimpleWizard.Applications.Logic
             if (dev1 != null)
             {
                 line.Devices.ControlGears.Remove(address1);
-                ((IDALIDevice)dev1).Address = address2;
+                dev1.Address = address2;
                 line.Devices.AddDevice(dev1);
             }
 
             if (dev2 != null)
             {
-                ((IDALIDevice)dev2).Address = address1;
+                dev2.Address = address1;
                 line.Devices.AddDevice(dev2);
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO.Ports;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Permissions;
 using System.Security.Principal;
 using Lorsalix.App.Common;
@@ -52,9 +53,7 @@ namespace SimpleWizard.Applications.Logic
             // throws NullReferenceException rather than returning null.
             using (var regSubKey = regBaseKey.OpenSubKey(subkey, false)) //default false
             {
-                object o = regSubKey.GetValue(property);
-
-                return o;
+                return regSubKey.GetValue(property);
             }
         }
         private static void setHKLMKeyValue(string subkey, string property, object value) {
@@ -246,7 +245,7 @@ namespace SimpleWizard.Applications.Logic
                 // result depends on resolver order; "unknown" means no IPv4 address was found.
                 foreach (IPAddress ip in HostEntry.AddressList)
                 {
-                    if (ip.AddressFamily.ToString() == "InterNetwork")
+                    if (ip.AddressFamily == AddressFamily.InterNetwork)
                     {
                         sIPAddress = ip.ToString();
                     }
@@ -258,9 +257,7 @@ namespace SimpleWizard.Applications.Logic
 
         public string GetUserName()
         {
-            var user = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
-
-            return user;
+            return System.Security.Principal.WindowsIdentity.GetCurrent().Name;
         }
 
 

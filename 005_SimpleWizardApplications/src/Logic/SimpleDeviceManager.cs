@@ -80,9 +80,9 @@ namespace SimpleWizard.Applications.Logic
 
         private bool QueryEcdAddressWithDuplicateCheck(byte line, byte address, DeviceDiscoveryResult testResult)
         {
-            PSmodethree Temp = (PSmodethree)WizardHelper.DefaultCommM3;
+            PSmodethree comms = (PSmodethree)WizardHelper.DefaultCommM3;
             byte[] returnBuffer;
-            bool retVal = Temp.QueryEcdAddressReturnResult(line, address, out returnBuffer);
+            bool retVal = comms.QueryEcdAddressReturnResult(line, address, out returnBuffer);
             // A value of 3 in byte 3 of the reply marks a collision, where several devices
             // answered the same address. The address is recorded as a duplicate but the method
             // still returns the plain query result.
@@ -95,9 +95,9 @@ namespace SimpleWizard.Applications.Logic
 
         private bool QueryEcgAddressWithDuplicateCheck(byte line, byte address, DeviceDiscoveryResult testResult)
         {
-            PSmodethree Temp = (PSmodethree)WizardHelper.DefaultCommM3;
+            PSmodethree comms = (PSmodethree)WizardHelper.DefaultCommM3;
             byte[] returnBuffer;
-            bool retVal = Temp.QueryEcgAddressReturnResult(line, address, out returnBuffer);
+            bool retVal = comms.QueryEcgAddressReturnResult(line, address, out returnBuffer);
             if (returnBuffer[3] == 3) // two or more devices respond
             {
                 testResult.AddToDuplicateEcgAddresList(address);
@@ -108,7 +108,7 @@ namespace SimpleWizard.Applications.Logic
                 // high byte. A collision there means two gear share the short address but differ
                 // in random address. In that case the address is marked as a duplicate and counted
                 // as absent.
-                Temp.QueryEcgRandomAddressHighReturnResult(line, address, out returnBuffer); // check whether another device has the same random address
+                comms.QueryEcgRandomAddressHighReturnResult(line, address, out returnBuffer); // check whether another device has the same random address
                 if (returnBuffer[3] == 3)
                 {
                     testResult.AddToDuplicateEcgAddresList(address);
@@ -203,15 +203,15 @@ namespace SimpleWizard.Applications.Logic
 
                         // The non-enhanced query runs a second time if the first returns null. The
                         // plain CyvetiaDevice added above stays in the list either way.
-                        ICyvetiaDevice cyvetia_device = this.QueryNonEnhancedDevice(addr, line);
-                        if (cyvetia_device == null)
+                        ICyvetiaDevice queriedDevice = this.QueryNonEnhancedDevice(addr, line);
+                        if (queriedDevice == null)
                         {
-                            cyvetia_device = this.QueryNonEnhancedDevice(addr, line);
+                            queriedDevice = this.QueryNonEnhancedDevice(addr, line);
                         }
 
-                        if (cyvetia_device != null)
+                        if (queriedDevice != null)
                         {
-                            powerSupplyLine.Devices.AddDevice(cyvetia_device);
+                            powerSupplyLine.Devices.AddDevice(queriedDevice);
                         }
                         testResult.TotalControlGear = powerSupplyLine.Devices.ControlGears.Count;
                     }
@@ -342,7 +342,7 @@ namespace SimpleWizard.Applications.Logic
             {
                 switch (deviceType)
                 {
-                    case 0xB5:
+                    case (byte)DeviceType.SimpleWizardDeviceType.CyvetiaSwitch:
                         {
                             _cyvetiaComms.DALILine = selectedLine;
                             if (checkSwitchCount)
@@ -368,9 +368,9 @@ namespace SimpleWizard.Applications.Logic
                             break;
                         }
                         
-                    case 0xB7:
-                    case 0xB6:
-                    case 0xFD:
+                    case (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor:
+                    case (byte)DeviceType.SimpleWizardDeviceType.CyvetiaSensor:
+                    case (byte)DeviceType.SimpleWizardDeviceType.CyvetiaPe:
                         cyvetiaDevice = ObjectComposer.DefaultInstance.Get<ICyvetiaSensor>();
                         break;
                     default:
@@ -391,9 +391,9 @@ namespace SimpleWizard.Applications.Logic
         {
             switch (type)
             {
-                case 0xB6:
-                case 0xB7:
-                case 0xFD:
+                case (byte)DeviceType.SimpleWizardDeviceType.CyvetiaSensor:
+                case (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor:
+                case (byte)DeviceType.SimpleWizardDeviceType.CyvetiaPe:
                     return true;
             }
             return false;
@@ -436,40 +436,40 @@ namespace SimpleWizard.Applications.Logic
                             slaveDevice.IsMaster = false;
                             slaveDevice.SlaveType = newDevice.SlaveType;
                             slaveDevice.FirmwareRevision = newDevice.FirmwareRevision;
-                            ICyvetiaSwitch CyvetiaDevice = newDevice as ICyvetiaSwitch;
-                            if(CyvetiaDevice != null)
+                            ICyvetiaSwitch masterSwitch = newDevice as ICyvetiaSwitch;
+                            if(masterSwitch != null)
                             {
-                                CyvetiaDevice.SwitchSlave = slaveDevice as ICyvetiaSwitch;
+                                masterSwitch.SwitchSlave = slaveDevice as ICyvetiaSwitch;
                             }
                         }
-                        else if (deviceType == 183)
+                        else if (deviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor)
                         {
-                            ICyvetiaSensor cyvetiaDevice = newDevice as ICyvetiaSensor;
-                            if (cyvetiaDevice != null)
+                            ICyvetiaSensor sensor = newDevice as ICyvetiaSensor;
+                            if (sensor != null)
                             {
                                 // Sensor type 183 also gets a companion switch object at the same
                                 // address. Its type is reset to 183 after it is built as a switch.
-                                ICyvetiaDevice SwitchDevice = this.CreateEnhancedDevice(address, selectedLine, 181, false);
-                                SwitchDevice.IsExtended = true;
-                                SwitchDevice.IsMaster = false;
-                                SwitchDevice.FirmwareRevision = newDevice.FirmwareRevision;
-                                SwitchDevice.DeviceType = 183;
-                                cyvetiaDevice.SwitchDevice = SwitchDevice as ICyvetiaSwitch;
+                                ICyvetiaDevice companionSwitch = this.CreateEnhancedDevice(address, selectedLine, (byte)DeviceType.SimpleWizardDeviceType.CyvetiaSwitch, false);
+                                companionSwitch.IsExtended = true;
+                                companionSwitch.IsMaster = false;
+                                companionSwitch.FirmwareRevision = newDevice.FirmwareRevision;
+                                companionSwitch.DeviceType = (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor;
+                                sensor.SwitchDevice = companionSwitch as ICyvetiaSwitch;
                             }
                         }
 
                         if (SimpleDeviceManager.DeviceIsKindOfSensor(deviceType))
                         {
-                            ICyvetiaSensor cyvetiaDevice = newDevice as ICyvetiaSensor;
-                            if (cyvetiaDevice != null)
+                            ICyvetiaSensor sensor = newDevice as ICyvetiaSensor;
+                            if (sensor != null)
                             {
                                 // Sensors keep their own settings on channel 1, so that channel is
                                 // selected before the mode is read.
                                 _CommsM3.SwitchSelectSet((byte)newDevice.Line, (byte)newDevice.Address, 1);
-                                cyvetiaDevice.Profiles[0].Mode = (int)_CommsM3.SensorModeRead((byte)newDevice.Line, (byte)newDevice.Address);
+                                sensor.Profiles[0].Mode = _CommsM3.SensorModeRead((byte)newDevice.Line, (byte)newDevice.Address);
 
                                 byte motionTurnOn = _CommsM3.SensorMotionTurnOnRead((byte)newDevice.Line, (byte)newDevice.Address);
-                                cyvetiaDevice.Profiles[0].MotionOn = BitwiseHelper.GetBit(motionTurnOn, 0);
+                                sensor.Profiles[0].MotionOn = BitwiseHelper.GetBit(motionTurnOn, 0);
                             }
                         }
                     }
@@ -499,15 +499,15 @@ namespace SimpleWizard.Applications.Logic
             {
                 SelectMasterChannel(device);
                 byte target = _CommsM3.SensorTargetsRead((byte)device.Line, (byte)device.Address);
-                bool enabled;
-                bool one;
-                bool two;
+                bool isBroadcast;
+                bool isGrouped;
+                bool isDirect;
                 byte group;
                 // Groups is rebuilt in a fixed order: first the master entry, then, for devices
                 // with a slave, the slave entry. A disabled target is stored as InvalidGroup (-1).
-                Mode3Helper.ExtractTarget(target, out enabled, out one, out two, out group);
+                Mode3Helper.ExtractTarget(target, out isBroadcast, out isGrouped, out isDirect, out group);
                 device.Groups.Clear();
-                if (enabled || one)
+                if (isBroadcast || isGrouped)
                 {
                     device.Groups.Add(group);
                 }
@@ -520,16 +520,16 @@ namespace SimpleWizard.Applications.Logic
             // after the existing entries.
             if (updateMode == UpdateGroupsMode.UpdateGroupsForSlave || updateMode == UpdateGroupsMode.UpdateGroupsForAll)
             {
-                if (DeviceSupportSlave(device) || device.DeviceType == 183)
+                if (DeviceSupportSlave(device) || device.DeviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor)
                 {
                     SelectSlaveChannel(device);
                     byte target = _CommsM3.SensorTargetsRead((byte)device.Line, (byte)device.Address);
-                    bool enabled;
-                    bool one;
-                    bool two;
+                    bool isBroadcast;
+                    bool isGrouped;
+                    bool isDirect;
                     byte group;
-                    Mode3Helper.ExtractTarget(target, out enabled, out one, out two, out group);
-                    if (enabled || one)
+                    Mode3Helper.ExtractTarget(target, out isBroadcast, out isGrouped, out isDirect, out group);
+                    if (isBroadcast || isGrouped)
                     {
                         device.Groups.Add(group);
                     }
@@ -544,14 +544,14 @@ namespace SimpleWizard.Applications.Logic
         public static bool DeviceSupportSlaveStatic(ICyvetiaDevice device)
         {
             // Only master type 181 switches that are not DCDAL31M have a slave channel.
-            return (device.IsExtended && device.IsMaster && device.DeviceType == 181 && !DCDAL31M(device));
+            return (device.IsExtended && device.IsMaster && device.DeviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaSwitch && !DCDAL31M(device));
         }
 
         public static bool SensorSupportPe(ICyvetiaDevice device)
         {
             if (device != null)
             {
-                if (device.DeviceType == 253 || device.DeviceType == 183)
+                if (device.DeviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaPe || device.DeviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor)
                 {
                     return true;
                 }
@@ -606,9 +606,9 @@ namespace SimpleWizard.Applications.Logic
                     // at this address beforehand. If no such device exists, device is null here,
                     // the next line throws, the exception is logged, and null is returned.
                     ICyvetiaDevice device = _PowerSupply.GetLine(line).Devices.GetDevice(address, false);
-                    byte command = _CommsM3.MakeDALIShortAddress((byte)device.Address, 1);
+                    byte addressByte = _CommsM3.MakeDALIShortAddress((byte)device.Address, 1);
                     byte[] respond;
-                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, command, 0x99, false, true, out respond))
+                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, addressByte, Actions.CMD_QUERY_DEVICETYPE, false, true, out respond))
                     {
                         // The device type is taken from the reply only when the low two status
                         // bits are 2. Otherwise the device keeps whatever type it had before.
@@ -648,33 +648,33 @@ namespace SimpleWizard.Applications.Logic
                         Result.CurrentProgressStatus.PercentCompleted = 20;
                     }
                     ICyvetiaSwitchProfile profile = @switch.Profiles[0];
-                    profile.FunctionType = (int)this._CommsM3.SwitchFunctionRead((byte)device.Line, (byte)device.Address);
-                    profile.Actions[0].Action = (int)this._CommsM3.SwitchActionRead((byte)device.Line, (byte)device.Address, 0);
+                    profile.FunctionType = this._CommsM3.SwitchFunctionRead((byte)device.Line, (byte)device.Address);
+                    profile.Actions[0].Action = this._CommsM3.SwitchActionRead((byte)device.Line, (byte)device.Address, 0);
                     if (showProgress)
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 30;
                     }
-                    profile.Actions[1].Action = (int)this._CommsM3.SwitchActionRead((byte)device.Line, (byte)device.Address, 4);
-                    profile.Actions[2].Action = (int)this._CommsM3.SwitchActionRead((byte)device.Line, (byte)device.Address, 8);
+                    profile.Actions[1].Action = this._CommsM3.SwitchActionRead((byte)device.Line, (byte)device.Address, 4);
+                    profile.Actions[2].Action = this._CommsM3.SwitchActionRead((byte)device.Line, (byte)device.Address, 8);
                     if (showProgress)
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 40;
                     }
-                    profile.Actions[3].Action = (int)this._CommsM3.SwitchActionRead((byte)device.Line, (byte)device.Address, 12);
+                    profile.Actions[3].Action = this._CommsM3.SwitchActionRead((byte)device.Line, (byte)device.Address, 12);
                     this._cyvetiaComms.DALILine = (byte)device.Line;
-                    profile.LEDMode = (int)this._cyvetiaComms.SwitchLEDModeRead((byte)device.Address, true, 0);
-                    @switch.LEDColor = (short)this._cyvetiaComms.SwitchLedColorRead((byte)device.Address);
+                    profile.LEDMode = this._cyvetiaComms.SwitchLEDModeRead((byte)device.Address, true, 0);
+                    @switch.LEDColor = this._cyvetiaComms.SwitchLedColorRead((byte)device.Address);
                     if (showProgress)
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 50;
                     }
-                    @switch.OverrideSequence = (int)this._CommsM3.SwitchOverrideSequenceRead((byte)device.Line, (byte)device.Address);
+                    @switch.OverrideSequence = this._CommsM3.SwitchOverrideSequenceRead((byte)device.Line, (byte)device.Address);
                     // Any override sequence other than 254 or 255 is rewritten to 255 on the
                     // device during a read, and the value is then read back.
                     if (@switch.OverrideSequence != 255 && @switch.OverrideSequence != 254)
                     {
                         this._CommsM3.SwitchOverrideSequenceWrite((byte)device.Line, (byte)device.Address, 255);
-                        @switch.OverrideSequence = (int)this._CommsM3.SwitchOverrideSequenceRead((byte)device.Line, (byte)device.Address);
+                        @switch.OverrideSequence = this._CommsM3.SwitchOverrideSequenceRead((byte)device.Line, (byte)device.Address);
                     }
                     if (showProgress)
                     {
@@ -760,7 +760,7 @@ namespace SimpleWizard.Applications.Logic
                     Result.CurrentProgressStatus.PercentCompleted = 40;
                     // The LED colour is not written to DCDAL31M devices. Minute/second sequence
                     // timing is cleared only on firmware version 2 and later.
-                    this._cyvetiaComms.SwitchLEDModeWrite((byte)device.Address, true, 0, (byte)((int)profile.LEDMode));
+                    this._cyvetiaComms.SwitchLEDModeWrite((byte)device.Address, true, 0, (byte)profile.LEDMode);
                     if (!DCDAL31M(device))
                     {
                         this._cyvetiaComms.SwitchLedColorWrite((byte)device.Address, (byte)@switch.LEDColor);
@@ -798,8 +798,8 @@ namespace SimpleWizard.Applications.Logic
         {
             try
             {
-                ICyvetiaSensor @sensor = device as ICyvetiaSensor;
-                if (@sensor != null)
+                ICyvetiaSensor sensor = device as ICyvetiaSensor;
+                if (sensor != null)
                 {
                     if (showProgress)
                     {
@@ -811,44 +811,41 @@ namespace SimpleWizard.Applications.Logic
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 30;
                     }
-                    @sensor.Profiles[0].Mode = (int)this._CommsM3.SensorModeRead((byte)device.Line, (byte)device.Address);
+                    sensor.Profiles[0].Mode = this._CommsM3.SensorModeRead((byte)device.Line, (byte)device.Address);
                     byte motionTurnOn = this._CommsM3.SensorMotionTurnOnRead((byte)device.Line, (byte)device.Address);
-                    @sensor.Profiles[0].MotionOn = BitwiseHelper.GetBit(motionTurnOn, 0);
+                    sensor.Profiles[0].MotionOn = BitwiseHelper.GetBit(motionTurnOn, 0);
                     this._cyvetiaComms.DALILine = (byte)device.Line;
-                    @sensor.Profiles[0].SensorIdleOffTime = (int)this._cyvetiaComms.SensorIdleOffTimeRead((byte)device.Address, true, 0);
-                    float temp;
-                    this._cyvetiaComms.SensorLuxTwiligthOffRead((byte)device.Address, out temp);
-                    @sensor.Profiles[0].LuxTwiligthOffTarget = temp;
-                    this._cyvetiaComms.SensorLuxTwiligthOnRead((byte)device.Address, out temp);
-                    @sensor.Profiles[0].LuxTwiligthOnTarget = temp;
+                    sensor.Profiles[0].SensorIdleOffTime = this._cyvetiaComms.SensorIdleOffTimeRead((byte)device.Address, true, 0);
+                    float twilightLux;
+                    this._cyvetiaComms.SensorLuxTwiligthOffRead((byte)device.Address, out twilightLux);
+                    sensor.Profiles[0].LuxTwiligthOffTarget = twilightLux;
+                    this._cyvetiaComms.SensorLuxTwiligthOnRead((byte)device.Address, out twilightLux);
+                    sensor.Profiles[0].LuxTwiligthOnTarget = twilightLux;
                     if (showProgress)
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 50;
                     }
-                    @sensor.Profiles[0].OffMode = (int)this._CommsM3.SensorIdleOffRead((byte)device.Line, (byte)device.Address);
-                    byte listenOffMode = this._CommsM3.SensorReceivedOffRead((byte)device.Line, (byte)device.Address);
-                    @sensor.Profiles[0].ListenOffMode = (int)listenOffMode;
-                    @sensor.Profiles[0].ListenOnMode = (int)this._CommsM3.SensorReceivedOnRead((byte)device.Line, (byte)device.Address);
+                    sensor.Profiles[0].OffMode = this._CommsM3.SensorIdleOffRead((byte)device.Line, (byte)device.Address);
+                    sensor.Profiles[0].ListenOffMode = this._CommsM3.SensorReceivedOffRead((byte)device.Line, (byte)device.Address);
+                    sensor.Profiles[0].ListenOnMode = this._CommsM3.SensorReceivedOnRead((byte)device.Line, (byte)device.Address);
                     // Receive-on mode 2 is changed to 1 on the device during the read and then
                     // read back.
-                    if (@sensor.Profiles[0].ListenOnMode == 2 /*Avoid on mode*/)
+                    if (sensor.Profiles[0].ListenOnMode == 2 /*Avoid on mode*/)
                     {
                         this._CommsM3.SensorReceivedOnWrite((byte)device.Line, (byte)device.Address, 1);
-                        @sensor.Profiles[0].ListenOnMode = (int)this._CommsM3.SensorReceivedOnRead((byte)device.Line, (byte)device.Address);
+                        sensor.Profiles[0].ListenOnMode = this._CommsM3.SensorReceivedOnRead((byte)device.Line, (byte)device.Address);
                     }
-                    @sensor.Profiles[0].PIRSensitivity = (int)this._CommsM3.SensorPIRSensitivityRead((byte)device.Line, (byte)device.Address);
+                    sensor.Profiles[0].PIRSensitivity = this._CommsM3.SensorPIRSensitivityRead((byte)device.Line, (byte)device.Address);
                     if (showProgress)
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 80;
                     }
-                    @sensor.Profiles[0].TargetLux = (double)this._CommsM3.SensorPELuxTargeRead((byte)device.Line, (byte)device.Address);
-                    @sensor.LuxFollowing = (int)_cyvetiaComms.PELuxFollowingRead((byte)device.Address);
-                    @sensor.Profiles[0].LuxTwilightEnabled = this._cyvetiaComms.SensorPETwilightEnableRead((byte)device.Address) == 1;
-                    if (device.DeviceType == 183)
+                    sensor.Profiles[0].TargetLux = this._CommsM3.SensorPELuxTargeRead((byte)device.Line, (byte)device.Address);
+                    sensor.LuxFollowing = _cyvetiaComms.PELuxFollowingRead((byte)device.Address);
+                    sensor.Profiles[0].LuxTwilightEnabled = this._cyvetiaComms.SensorPETwilightEnableRead((byte)device.Address) == 1;
+                    if (device.DeviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor)
                     {
-                        int result;
-                        result = this._cyvetiaComms.SensorPETwilightPirModeRead((byte)device.Address);
-                        @sensor.Profiles[0].LuxTwilightUsePir = ((result == 0) ? 0 : 1);
+                        sensor.Profiles[0].LuxTwilightUsePir = ((this._cyvetiaComms.SensorPETwilightPirModeRead((byte)device.Address) == 0) ? 0 : 1);
                     }
                     // An override that is still active is cleared on the device as part of the
                     // read.
@@ -859,11 +856,11 @@ namespace SimpleWizard.Applications.Logic
                     }
                     // For type 253 with PIR enabled, the mode is rewritten: 3 when lux is enabled,
                     // otherwise 4.
-                    if (device.DeviceType == 253 && @sensor.Profiles[0].IsPIREnabled)
+                    if (device.DeviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaPe && sensor.Profiles[0].IsPIREnabled)
                     {
-                        byte mode = (byte)(@sensor.Profiles[0].IsLuxEnabled ? 3 : 4);
+                        byte mode = (byte)(sensor.Profiles[0].IsLuxEnabled ? 3 : 4);
                         this._CommsM3.SensorModeWrite((byte)device.Line, (byte)device.Address, mode);
-                        @sensor.Profiles[0].Mode = (int)this._CommsM3.SensorModeRead((byte)device.Line, (byte)device.Address);
+                        sensor.Profiles[0].Mode = this._CommsM3.SensorModeRead((byte)device.Line, (byte)device.Address);
                     }
                     if (showProgress)
                     {
@@ -885,41 +882,41 @@ namespace SimpleWizard.Applications.Logic
         {
             try
             {
-                ICyvetiaSensor @sensor = device as ICyvetiaSensor;
-                if (@sensor != null)
+                ICyvetiaSensor sensor = device as ICyvetiaSensor;
+                if (sensor != null)
                 {
                     // Sensors with PE support always have dynamic target adjustment turned off
                     // before the update.
-                    if (SimpleDeviceManager.SensorSupportPe(@sensor))
+                    if (SimpleDeviceManager.SensorSupportPe(sensor))
                     {
-                        @sensor.Profiles[0].IsAdjustTargetDynamically = false;
+                        sensor.Profiles[0].IsAdjustTargetDynamically = false;
                     }
                     this._cyvetiaComms.DALILine = (byte)device.Line;
                     this._cyvetiaComms.Inhibit();
                     Result.CurrentProgressStatus.TaskTitle = "Updating Sensor";
                     Result.CurrentProgressStatus.StartProgressing("Please wait..", 10, 0);
                     this._CommsM3.SwitchSelectSet((byte)device.Line, (byte)device.Address, 1);
-                    this._CommsM3.SensorModeWrite((byte)device.Line, (byte)device.Address, (byte)@sensor.Profiles[0].Mode);
-                    this._CommsM3.SensorMotionTurnOnWrite((byte)device.Line, (byte)device.Address, (byte)@sensor.Profiles[0].MotionOn);
-                    this._CommsM3.SensorIdleOffWrite((byte)device.Line, (byte)device.Address, (byte)@sensor.Profiles[0].OffMode);
+                    this._CommsM3.SensorModeWrite((byte)device.Line, (byte)device.Address, (byte)sensor.Profiles[0].Mode);
+                    this._CommsM3.SensorMotionTurnOnWrite((byte)device.Line, (byte)device.Address, (byte)sensor.Profiles[0].MotionOn);
+                    this._CommsM3.SensorIdleOffWrite((byte)device.Line, (byte)device.Address, (byte)sensor.Profiles[0].OffMode);
                     Result.CurrentProgressStatus.PercentCompleted = 40;
-                    this._CommsM3.SensorReceivedOffWrite((byte)device.Line, (byte)device.Address, (byte)@sensor.Profiles[0].ListenOffMode);
-                    this._CommsM3.SensorReceivedOnWrite((byte)device.Line, (byte)device.Address, (byte)@sensor.Profiles[0].ListenOnMode);
-                    this._CommsM3.SensorPIRSensitivityWrite((byte)device.Line, (byte)device.Address, (byte)@sensor.Profiles[0].PIRSensitivity);
+                    this._CommsM3.SensorReceivedOffWrite((byte)device.Line, (byte)device.Address, (byte)sensor.Profiles[0].ListenOffMode);
+                    this._CommsM3.SensorReceivedOnWrite((byte)device.Line, (byte)device.Address, (byte)sensor.Profiles[0].ListenOnMode);
+                    this._CommsM3.SensorPIRSensitivityWrite((byte)device.Line, (byte)device.Address, (byte)sensor.Profiles[0].PIRSensitivity);
                     Result.CurrentProgressStatus.PercentCompleted = 55;
-                    this._cyvetiaComms.SensorIdleOffTimeWrite((byte)device.Address, true, 0, (byte)@sensor.Profiles[0].SensorIdleOffTime);
+                    this._cyvetiaComms.SensorIdleOffTimeWrite((byte)device.Address, true, 0, (byte)sensor.Profiles[0].SensorIdleOffTime);
                     if (FirmwareV20(device))
                     {
                         this._cyvetiaComms.SwitchSequenceMinsSecWrite((byte)device.Address, 0);
                     }
-                    this._cyvetiaComms.SensorLuxTwiligthOffTargetWrite((byte)device.Address, (float)@sensor.Profiles[0].LuxTwiligthOffTarget);
-                    this._cyvetiaComms.SensorLuxTwiligthOnTargetWrite((byte)device.Address, (float)@sensor.Profiles[0].LuxTwiligthOnTarget);
-                    this._CommsM3.SensorPELuxTargetWrite((byte)device.Line, (byte)device.Address, (float)@sensor.Profiles[0].TargetLux);
-                    this._cyvetiaComms.PELuxFollowingWrite((byte)device.Address, (byte)@sensor.LuxFollowing);
-                    this._cyvetiaComms.SensorPETwilightEnableWrite((byte)device.Address, (byte)(@sensor.Profiles[0].LuxTwilightEnabled ? 1 : 0));
-                    if (device.DeviceType == 183)
+                    this._cyvetiaComms.SensorLuxTwiligthOffTargetWrite((byte)device.Address, (float)sensor.Profiles[0].LuxTwiligthOffTarget);
+                    this._cyvetiaComms.SensorLuxTwiligthOnTargetWrite((byte)device.Address, (float)sensor.Profiles[0].LuxTwiligthOnTarget);
+                    this._CommsM3.SensorPELuxTargetWrite((byte)device.Line, (byte)device.Address, (float)sensor.Profiles[0].TargetLux);
+                    this._cyvetiaComms.PELuxFollowingWrite((byte)device.Address, (byte)sensor.LuxFollowing);
+                    this._cyvetiaComms.SensorPETwilightEnableWrite((byte)device.Address, (byte)(sensor.Profiles[0].LuxTwilightEnabled ? 1 : 0));
+                    if (device.DeviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor)
                     {
-                        this._cyvetiaComms.SensorPETwilightPirModeWrite((byte)device.Address, (byte)@sensor.Profiles[0].LuxTwilightUsePir);
+                        this._cyvetiaComms.SensorPETwilightPirModeWrite((byte)device.Address, (byte)sensor.Profiles[0].LuxTwilightUsePir);
                     }
                     Result.CurrentProgressStatus.PercentCompleted = 90;
                     this._cyvetiaComms.DALILine = (byte)device.Line;
@@ -943,15 +940,15 @@ namespace SimpleWizard.Applications.Logic
         {
             try
             {
-                ICyvetiaSensor @sensor = device as ICyvetiaSensor;
-                if (@sensor != null)
+                ICyvetiaSensor sensor = device as ICyvetiaSensor;
+                if (sensor != null)
                 {
                     this._cyvetiaComms.DALILine = (byte)device.Line;
                     float lux;
                     // The measured lux value is stored as the profile's target lux, replacing the
                     // configured target.
                     this._cyvetiaComms.SensorPECurrentLux((byte)device.Address, 1000, out lux);
-                    @sensor.Profiles[0].TargetLux = (double)lux;
+                    sensor.Profiles[0].TargetLux = lux;
                 }
             }
             catch (Exception ex)
@@ -973,9 +970,9 @@ namespace SimpleWizard.Applications.Logic
                     }
                     BallastData ecgInfo = new BallastData();
 
-                    byte command = _CommsM3.MakeDALIShortAddress((byte)device.Address, 1);
+                    byte addressByte = _CommsM3.MakeDALIShortAddress((byte)device.Address, 1);
                     byte[] respond;
-                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, command, 0xA1, false, true, out respond))
+                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, addressByte, Actions.CMD_QUERY_MAX_LEVEL, false, true, out respond))
                     {
                         // When the low two bits of the status byte are 1, the whole read is
                         // abandoned and null is returned, even if earlier values were already
@@ -998,7 +995,7 @@ namespace SimpleWizard.Applications.Logic
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 20;
                     }
-                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, command, 0xA2, false, true, out respond))
+                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, addressByte, Actions.CMD_QUERY_MIN_LEVEL, false, true, out respond))
                     {
                         if ((respond[0] & 3) == 1)
                         {
@@ -1017,7 +1014,7 @@ namespace SimpleWizard.Applications.Logic
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 30;
                     }
-                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, command, 0xA3, false, true, out respond))
+                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, addressByte, Actions.CMD_QUERY_POWERON_LEVEL, false, true, out respond))
                     {
                         if ((respond[0] & 3) == 1)
                         {
@@ -1036,7 +1033,7 @@ namespace SimpleWizard.Applications.Logic
                     {
                         Result.CurrentProgressStatus.PercentCompleted = 40;
                     }
-                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, command, 0xA5, false, true, out respond))
+                    if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, addressByte, Actions.CMD_QUERY_FADETIME_FADERATE, false, true, out respond))
                     {
                         if ((respond[0] & 3) == 1)
                         {
@@ -1058,10 +1055,10 @@ namespace SimpleWizard.Applications.Logic
                     // Only scenes 0, 1, 2 and 14 are read. Query command 0xB0 plus the scene
                     // number gives 0xB0, 0xB1, 0xB2 and 0xBE. Progress moves through 60, 70, 80
                     // and 90 for these four reads.
-                    int[] sceneAddr = new int[] { 0, 1, 2, 14 };
+                    int[] sceneNumbers = new int[] { 0, 1, 2, 14 };
                     for (int i = 0; i < 4; i++)
                     {
-                        if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, command, (byte)(0xB0 + sceneAddr[i]), false, true, out respond))
+                        if (_CommsM3.DaliSendM3((byte)device.Line, 3, 0, addressByte, (byte)(Actions.CMD_QUERY_SCENELEVEL0 + sceneNumbers[i]), false, true, out respond))
                         {
                             if ((respond[0] & 3) == 1)
                             {
@@ -1073,7 +1070,7 @@ namespace SimpleWizard.Applications.Logic
                             }
                             else
                             {
-                                ecgInfo.Scenes[sceneAddr[i]] = new ArcPowerLevel(respond[3]);
+                                ecgInfo.Scenes[sceneNumbers[i]] = new ArcPowerLevel(respond[3]);
                             }
                         }
                         if (showProgress)
@@ -1113,25 +1110,25 @@ namespace SimpleWizard.Applications.Logic
                     // Each StoreConfiguration call loads the value and then issues a store
                     // command. The commands 0x40 to 0x42 and 0x4E store scenes 0, 1, 2 and 14, the
                     // same four scenes that ReadControlGearSimple reads.
-                    StoreConfiguration(device, 0x2A, ballastData.Maximum.Value);
+                    StoreConfiguration(device, Actions.CMD_STORE_MAX_LEVEL, ballastData.Maximum.Value);
                     Result.CurrentProgressStatus.PercentCompleted = 30;
-                    StoreConfiguration(device, 0x2B, ballastData.Minimum.Value);
+                    StoreConfiguration(device, Actions.CMD_STORE_MIN_LEVEL, ballastData.Minimum.Value);
                     Result.CurrentProgressStatus.PercentCompleted = 40;
 
-                    StoreConfiguration(device, 0x40, ballastData.Scenes[0].Value);
+                    StoreConfiguration(device, Actions.CMD_STORE_SCENE0, ballastData.Scenes[0].Value);
                     Result.CurrentProgressStatus.PercentCompleted = 50;
-                    StoreConfiguration(device, 0x41, ballastData.Scenes[1].Value);
+                    StoreConfiguration(device, Actions.CMD_STORE_SCENE1, ballastData.Scenes[1].Value);
                     Result.CurrentProgressStatus.PercentCompleted = 60;
-                    StoreConfiguration(device, 0x42, ballastData.Scenes[2].Value);
+                    StoreConfiguration(device, Actions.CMD_STORE_SCENE2, ballastData.Scenes[2].Value);
                     Result.CurrentProgressStatus.PercentCompleted = 70;
-                    StoreConfiguration(device, 0x4E, ballastData.Scenes[14].Value);
+                    StoreConfiguration(device, Actions.CMD_STORE_SCENE14, ballastData.Scenes[14].Value);
                     Result.CurrentProgressStatus.PercentCompleted = 80;
 
-                    StoreConfiguration(device, 0x2D, ballastData.PowerOnLevel.Value);
+                    StoreConfiguration(device, Actions.CMD_STORE_PWRON_LEVEL, ballastData.PowerOnLevel.Value);
                     Result.CurrentProgressStatus.PercentCompleted = 90;
 
-                    StoreConfiguration(device, 0x2E, ballastData.FadeTime);
-                    StoreConfiguration(device, 0x2F, ballastData.FadeRate);
+                    StoreConfiguration(device, Actions.CMD_STORE_FADETIME, ballastData.FadeTime);
+                    StoreConfiguration(device, Actions.CMD_STORE_FADERATE, ballastData.FadeRate);
 
                     Result.CurrentProgressStatus.PercentCompleted = 100;
                     Result.CurrentProgressStatus.Complete("Update completed.", ActionStatus.Ready);
@@ -1152,7 +1149,7 @@ namespace SimpleWizard.Applications.Logic
             // address byte). The second frame sends the store command to the device's short
             // address. The two frames must stay in this order, because the command stores whatever
             // the register holds at that moment.
-            _CommsM3.DaliSendM3((byte)device.Line, 3, 0, 0xA3, value, true, false, out respond);
+            _CommsM3.DaliSendM3((byte)device.Line, 3, 0, Actions.CMD_DATA_TRANSFER_REGISTER, value, true, false, out respond);
             _CommsM3.DaliSendM3((byte)device.Line, 3, 0, address, command, true, false, out respond);
         }
 
@@ -1162,7 +1159,7 @@ namespace SimpleWizard.Applications.Logic
             byte address = _CommsM3.MakeDALIShortAddress((byte)device.Address, 1);
             // After the reset command, the method waits 3 s so the gear can restart before it is
             // queried again.
-            _CommsM3.DaliSendM3((byte)device.Line, 3, 0, address, 0x20, true, false, out respond);
+            _CommsM3.DaliSendM3((byte)device.Line, 3, 0, address, Actions.CMD_RESET, true, false, out respond);
             System.Threading.Thread.Sleep(3000); //3s
             this.QueryNonEnhancedDevice((byte)device.Address, (DaliLine)device.Line);
         }
@@ -1193,7 +1190,7 @@ namespace SimpleWizard.Applications.Logic
 
         private void SetProfile1(ICyvetiaDevice device)
         {
-            _CommsM3.enhancedSet((byte)device.Line, 0xC7, (int)device.Address, 0xDD, 0, false);
+            _CommsM3.enhancedSet((byte)device.Line, 0xC7, device.Address, 0xDD, 0, false);
         }
 
         public bool SetDeviceTarget1ToGroupAndDisable234(ICyvetiaDevice device, byte groupAddress, bool isSlave)
@@ -1213,7 +1210,7 @@ namespace SimpleWizard.Applications.Logic
                 // 3*2 + 128 + 1 = 135 and group 15 gives 159. The value only fits a byte while
                 // groupAddress is at most 63.
                 int gAdr = groupAddress * 2 + 128 + 1;
-                _CommsM3.SensorTargetsWrite((byte)device.Line, (byte)device.Address, (byte)0, true, (byte)gAdr, (byte)0, (byte)0, (byte)0);
+                _CommsM3.SensorTargetsWrite((byte)device.Line, (byte)device.Address, 0, true, (byte)gAdr, 0, 0, 0);
                 SetProfile1(device);
                 QueryEnhancedDevice((byte)device.Address, (DaliLine)device.Line, true);
             }
@@ -1258,7 +1255,7 @@ namespace SimpleWizard.Applications.Logic
                 }
                 // A target of 255 with the enabled flag makes target 1 address broadcast. The
                 // zeroes in the last four arguments follow the same pattern as the group variant.
-                _CommsM3.SensorTargetsWrite((byte)device.Line, (byte)device.Address, (byte)0, true, (byte)255, (byte)0, (byte)0, (byte)0);
+                _CommsM3.SensorTargetsWrite((byte)device.Line, (byte)device.Address, 0, true, 255, 0, 0, 0);
                 SetProfile1(device);
                 QueryEnhancedDevice((byte)device.Address, (DaliLine)device.Line, true);
             }
@@ -1301,7 +1298,7 @@ namespace SimpleWizard.Applications.Logic
                 // 139. The previous group is not needed on this path because the whole target 1 is
                 // overwritten.
                 int gAdr = targetGroupAddress * 2 + 128 + 1;
-                _CommsM3.SensorTargetsWrite((byte)device.Line, (byte)device.Address, (byte)0, true, (byte)gAdr, (byte)0, (byte)0, (byte)0);
+                _CommsM3.SensorTargetsWrite((byte)device.Line, (byte)device.Address, 0, true, (byte)gAdr, 0, 0, 0);
                 SetProfile1(device);
                 QueryEnhancedDevice((byte)device.Address, (DaliLine)device.Line, true);
             }

@@ -31,12 +31,12 @@ namespace SimpleWizard.Applications.Logic
 				_CancelTokenSource = new CancellationTokenSource();
 				_CancelToken = _CancelTokenSource.Token;
 
-				Task.Factory.StartNew(new Action(() =>
+				Task.Factory.StartNew(() =>
 				{
 					// No token is passed, so the check always runs: it reports a stop made before
 					// it starts and releases the lock.
 					_Task = Task.Factory.StartNew(() => CheckCommunication(testResult, _CancelToken));
-				}));
+				});
 			}
 		}
 
@@ -107,12 +107,9 @@ namespace SimpleWizard.Applications.Logic
 
 					// Gives the device time after the mode switch before it is probed again.
 					Thread.Sleep(100);
-					bool m3 = _CommsM3.IsMode3PS(portName);
-
-					if (m3)
+					if (_CommsM3.IsMode3PS(portName))
 					{
-						bool ret = _CommsM3.OpenMode3(portName);
-						return ret;
+						return _CommsM3.OpenMode3(portName);
 					}
 				}
 			}
@@ -124,24 +121,23 @@ namespace SimpleWizard.Applications.Logic
 		{
 			// A separate instance is used only to detect and switch a mode 2 port; the opened
 			// connection is still _CommsM3.
-			PSmodethree PSmodethree = new PSmodethree();
+			PSmodethree mode2Comms = new PSmodethree();
 
 			IList<string> portNames = SerialPortHelper.GetAvailablePorts();
 			logger.Debug("ScanPortM2 " + String.Join(",", portNames));
 			foreach (string portName in portNames)
 			{
-				if (!cancelToken.IsCancellationRequested && PSmodethree.IsMode2Ps(portName) && !cancelToken.IsCancellationRequested)
+				if (!cancelToken.IsCancellationRequested && mode2Comms.IsMode2Ps(portName) && !cancelToken.IsCancellationRequested)
 				{
 					// switch this port from mode 2 to mode 3
-					PSmodethree.SwitchMode2To3(portName);
+					mode2Comms.SwitchMode2To3(portName);
 
-					PSmodethree.Close();
+					mode2Comms.Close();
 
 					Thread.Sleep(100);
 					if (_CommsM3.IsMode3PS(portName))
 					{
-						bool ret = _CommsM3.OpenMode3(portName);
-						return ret;
+						return _CommsM3.OpenMode3(portName);
 					}
 				}
 			}

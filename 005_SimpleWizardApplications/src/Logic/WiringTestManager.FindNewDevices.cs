@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Lorsalix.App.Common;
 using Lorsalix.App.Common.Loggers;
+using Lorsalix.App.IO.Common;
 using Lorsalix.App.IO.Helper;
 using Mode3serial;
 using SimpleWizard.Applications.Common;
@@ -94,7 +95,7 @@ namespace SimpleWizard.Applications.Logic
             {
                 if (cancelToken.IsCancellationRequested) return;
 
-                _CommsM3.ECGRemoveFromGroup((byte)line, 255, group);
+                _CommsM3.ECGRemoveFromGroup((byte)line, DtiBroadcast.All, group);
                 Thread.Sleep(50);
             }
         }
@@ -125,10 +126,10 @@ namespace SimpleWizard.Applications.Logic
 			// broadcast reset command twice (non addressed)
 			for (int i = 0; i < 2; i++)
 			{
-				byte[] arg;
+				byte[] reply;
 
-                byte val = _CommsM3.MakeDALIShortAddress(255, 1);
-                _CommsM3.DaliSendM3((byte)line, 3, 0, val, 0x20, true, false, out arg);
+                byte broadcastAddress = _CommsM3.MakeDALIShortAddress(DtiBroadcast.All, 1);
+                _CommsM3.DaliSendM3((byte)line, 3, 0, broadcastAddress, Actions.CMD_RESET, true, false, out reply);
 
                 Thread.Sleep(1000);   // this is very important..otherwise will not work!
 				}
