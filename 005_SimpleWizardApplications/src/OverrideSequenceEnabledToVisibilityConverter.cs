@@ -11,10 +11,10 @@ namespace SimpleWizard.Applications
             , System.Globalization.CultureInfo culture)
         {            
             // A null or non-int value counts as 0, so the element is shown.
-            int sceneNum = (value as int?) ?? 0;
+            int overrideSequence = (value as int?) ?? 0;
 
             // Only the value 255 hides the element.
-            return sceneNum == 255 ? Visibility.Collapsed : Visibility.Visible;          
+            return overrideSequence == 255 ? Visibility.Collapsed : Visibility.Visible;          
         }
 
         public object ConvertBack(object value, Type targetType, object parameter

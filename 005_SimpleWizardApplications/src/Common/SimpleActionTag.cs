@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Lorsalix.App.DALI;
 using Lorsalix.App.DALI.Common;
 
 namespace SimpleWizard.Applications.Common
@@ -20,7 +21,7 @@ namespace SimpleWizard.Applications.Common
                 new ActionTag(17, "GOTO SCENE 2", false),
                 new ActionTag(18, "GOTO SCENE 3", false),
                 new ActionTag(30, "GOTO WARN", false),
-                new ActionTag(255, "Disabled", false)
+                new ActionTag(ActionTag.NoPress, "Disabled", false)
             };
         /// <summary>
         /// Toggle first press excludes OFF, because the second press is fixed to OFF by
@@ -128,18 +129,18 @@ namespace SimpleWizard.Applications.Common
                                     out int defaultActionValue, out string actionDescription)
         {
             actionTags = ActionTag.EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = ActionTag.NoPress;
             actionDescription = string.Empty;
 
             switch (functionType)
             {
-                case 0:
+                case (int)FunctionTypeConstants.Action:
                     GetActionOptionsAction(index, out actionTags, out defaultActionValue, out actionDescription);
                     break;
-                case 1:
+                case (int)FunctionTypeConstants.Toggle:
                     GetActionOptionsToggle(index, out actionTags, out defaultActionValue, out actionDescription);
                     break;
-                case 2:
+                case (int)FunctionTypeConstants.Dimmer:
                     GetActionOptionsDimmer(index, out actionTags, out defaultActionValue, out actionDescription);
                     break;
             }
@@ -160,7 +161,7 @@ namespace SimpleWizard.Applications.Common
                                                     out int defaultActionValue, out string actionDescription)
         {
             actionTags = ActionTagListForAllActions;
-            defaultActionValue = 255;
+            defaultActionValue = ActionTag.NoPress;
             actionDescription = string.Empty;
 
             switch (index)
@@ -184,7 +185,7 @@ namespace SimpleWizard.Applications.Common
                                                            out int defaultActionValue, out string actionDescription)
         {
             actionTags = ActionTag.EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = ActionTag.NoPress;
             actionDescription = string.Empty;
 
             switch (index)
@@ -209,7 +210,7 @@ namespace SimpleWizard.Applications.Common
                                                    out int defaultActionValue, out string actionDescription)
         {
             actionTags = ActionTag.EmptyList;
-            defaultActionValue = 255;
+            defaultActionValue = ActionTag.NoPress;
             actionDescription = string.Empty;
 
             switch (index)

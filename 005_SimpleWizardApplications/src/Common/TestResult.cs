@@ -4,7 +4,7 @@ using Lorsalix.App.DALI.Common;
 namespace SimpleWizard.Applications.Common
 {
     /// <summary>
-    /// The 005 name of <see cref="DaliTestResult"/>: the progress and result of one test or step.
+    /// <see cref="DaliTestResult"/> as an <see cref="ITestResult"/>: the progress and result of one test or step.
     /// NonShared, so every request gets its own result.
     /// </summary>
     [Export(typeof(ITestResult))]

@@ -16,7 +16,7 @@ namespace SimpleWizard.Applications.Converters
 
 						if(sensor == null) return Visibility.Collapsed;
 
-						if((decimal)sensor.DeviceType != 183m)
+						if(sensor.DeviceType != 183)
 						{
 								return Visibility.Collapsed;
 						}

@@ -182,9 +182,7 @@ namespace SimpleWizard.Applications.ViewModels
         /// </summary>
         private string GetAssemblyVersion(string AssemblyName)
         {
-            string AssemblyVersion = System.Diagnostics.FileVersionInfo.GetVersionInfo(AppDomain.CurrentDomain.BaseDirectory + AssemblyName).ProductVersion;
-
-            return AssemblyVersion;
+            return System.Diagnostics.FileVersionInfo.GetVersionInfo(AppDomain.CurrentDomain.BaseDirectory + AssemblyName).ProductVersion;
         }
 
         /// <summary>

@@ -162,18 +162,18 @@ namespace SimpleWizard.Applications.ViewModels
 		private void ShowDialogWithDelegate()
 		{
 			Window thisWindow = _view as Window;
-			Window availableScanWindow = ViewModelFactory.DefaultInstance.MainView as Window;
+			Window mainWindow = ViewModelFactory.DefaultInstance.MainView as Window;
 
 			// On the owning thread, ShowDialog blocks until the window is hidden or closed.
 			if (thisWindow.Dispatcher.CheckAccess())
 			{
-				thisWindow.Owner = availableScanWindow;
+				thisWindow.Owner = mainWindow;
 				thisWindow.WindowStartupLocation = WindowStartupLocation.Manual;
 
 				// Places the dialog 200 units right of and below the main window's top-left corner
 				// rather than letting WPF center it.
-				thisWindow.Top = availableScanWindow.Top + 200;
-				thisWindow.Left = availableScanWindow.Left + 200;
+				thisWindow.Top = mainWindow.Top + 200;
+				thisWindow.Left = mainWindow.Left + 200;
 					
 
 				thisWindow.ShowDialog();

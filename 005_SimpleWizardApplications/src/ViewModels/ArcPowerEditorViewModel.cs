@@ -21,7 +21,7 @@ namespace SimpleWizard.Applications.ViewModels
         private ICommand _SetLevelCommand;
         private bool _IsSelectorOpen;
         private ArcPowerLevel _Scene = new ArcPowerLevel(0);
-        private bool _isForSceleLevel;
+        private bool _isForSceneLevel;
         private string _sceneName;
 
         [ImportingConstructor]
@@ -61,12 +61,12 @@ namespace SimpleWizard.Applications.ViewModels
         /// </summary>
         public bool IsForSceneLevel
         {
-            get { return _isForSceleLevel; }
+            get { return _isForSceneLevel; }
             set
             {
-                if (_isForSceleLevel != value)
+                if (_isForSceneLevel != value)
                 {
-                    _isForSceleLevel = value;
+                    _isForSceneLevel = value;
                     RaisePropertyChanged(() => IsForSceneLevel);
                 }
             }

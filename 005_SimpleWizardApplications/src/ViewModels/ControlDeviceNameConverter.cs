@@ -16,20 +16,20 @@ namespace SimpleWizard.Applications.ViewModels
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var dimmer = value as ICyvetiaDevice;
-            if (dimmer != null)
+            var device = value as ICyvetiaDevice;
+            if (device != null)
             {
-                // Unsupported devices skip the type-name lookup, whose byte cast assumes a known
+                // Unsupported devices skip the type-name lookup, whose enum cast assumes a known
                 // device type.
-                var type = dimmer is UnsupportedDevice
+                var type = device is UnsupportedDevice
                            ? "Unsupported Device"
-                           : DeviceType.GetDeviceTypeName((DeviceType.SimpleWizardDeviceType)(byte)dimmer.DeviceType);
+                           : DeviceType.GetDeviceTypeName((DeviceType.SimpleWizardDeviceType)device.DeviceType);
 
-                var str = string.Format("{0:D2}  {1}", dimmer.Address, type);
+                var str = string.Format("{0:D2}  {1}", device.Address, type);
 
-                if (SimpleDeviceManager.DeviceSupportSlaveStatic(dimmer))
+                if (SimpleDeviceManager.DeviceSupportSlaveStatic(device))
                 {
-                    var typeStr = BaseDeviceDisplayTag.GetSlaveType(dimmer.SlaveType);
+                    var typeStr = BaseDeviceDisplayTag.GetSlaveType(device.SlaveType);
                     // A null slave name leaves the label without the suffix.
                     if (typeStr != null)
                     {

@@ -838,7 +838,7 @@ namespace SimpleWizard.Applications.ViewModels
                 {
                     // Example: line A, address 5 gives "A05S" for such a device, and "--"
                     // otherwise.
-                    row.Cells[0].AddParagraph( ( SimpleDeviceManager.DeviceSupportSlaveStatic( ecds[i] ) || ecds[i].DeviceType == 183 )? string.Format( "{0}{1:00}S", lineName, i ) : "--" );
+                    row.Cells[0].AddParagraph( ( SimpleDeviceManager.DeviceSupportSlaveStatic( ecds[i] ) || ecds[i].DeviceType == ( byte )DeviceType.SimpleWizardDeviceType.SENSOR_MULTI )? string.Format( "{0}{1:00}S", lineName, i ) : "--" );
                 }
                 else
                 {
@@ -847,7 +847,7 @@ namespace SimpleWizard.Applications.ViewModels
                 if ( ecds.ContainsKey( i ) )
                 {
                     var ecd = ecds[i];
-                    if ( SimpleDeviceManager.DeviceSupportSlaveStatic( ecd ) || ecd.DeviceType == 183 )
+                    if ( SimpleDeviceManager.DeviceSupportSlaveStatic( ecd ) || ecd.DeviceType == ( byte )DeviceType.SimpleWizardDeviceType.SENSOR_MULTI )
                     {
                         row.Cells[1].AddParagraph( BaseDeviceDisplayTag.GetSlaveTypeShortName( ecd.SlaveType ) );
 
@@ -1156,7 +1156,7 @@ namespace SimpleWizard.Applications.ViewModels
                     readData.SlaveType = device.SlaveType;
                     switch ( readData.DeviceType )
                     {
-                        case 181:
+                        case ( byte )DeviceType.SimpleWizardDeviceType.SWITCH:
                             _Manager.ReadSwitchSimple( readData, false, 0 );
                             if ( SimpleDeviceManager.DeviceSupportSlaveStatic( readData ) )
                             {
@@ -1179,7 +1179,7 @@ namespace SimpleWizard.Applications.ViewModels
                             }
                             break;
 
-                        case 183:
+                        case ( byte )DeviceType.SimpleWizardDeviceType.SENSOR_MULTI:
                             {
                                 var sensorData = readData as ICyvetiaSensor;
                                 if ( sensorData != null )
@@ -1189,21 +1189,21 @@ namespace SimpleWizard.Applications.ViewModels
                                     // A multi-purpose sensor's switch part is read into its own
                                     // switch object at the same address. That object's DeviceType
                                     // is then set before it is read.
-                                    sensorData.SwitchDevice = _Manager.CreateEnhancedDevice( ( byte )device.Address, ( byte )device.Line, 0xB5, false ) as ICyvetiaSwitch;
+                                    sensorData.SwitchDevice = _Manager.CreateEnhancedDevice( ( byte )device.Address, ( byte )device.Line, ( byte )DeviceType.SimpleWizardDeviceType.SWITCH, false ) as ICyvetiaSwitch;
                                     if ( sensorData.SwitchDevice != null )
                                     {
                                         sensorData.SwitchDevice.IsExtended = true;
                                         sensorData.SwitchDevice.IsMaster = false;
                                         sensorData.SwitchDevice.FirmwareRevision = sensorData.FirmwareRevision;
-                                        sensorData.SwitchDevice.DeviceType = 0xB7;
+                                        sensorData.SwitchDevice.DeviceType = ( byte )DeviceType.SimpleWizardDeviceType.SENSOR_MULTI;
                                         _Manager.ReadSwitchSimple( sensorData.SwitchDevice, false, 0 );
                                     }
                                 }
                             }
                             break;
 
-                        case 182:
-                        case 253:
+                        case ( byte )DeviceType.SimpleWizardDeviceType.SENSOR_595:
+                        case ( byte )DeviceType.SimpleWizardDeviceType.SENSOR_595_1P0_4P5_MTR:
                             _Manager.ReadSensorSimple( readData, false );
                             break;
                     }
@@ -1253,12 +1253,12 @@ namespace SimpleWizard.Applications.ViewModels
                 ReadAllConfiguration( configDictionary, DaliLine.LineA, ( int )progressPerDevice );
                 ReadAllConfiguration( configDictionary, DaliLine.LineB, ( int )progressPerDevice );
 
-                var ecgPageCountForLineA = 0;
                 var ecdPageCountForLineA = 0;
+                var ecdPageCountForLineB = 0;
                 var nextEcdAddress = 0;
                 // Dry run of the ECD configuration pagination for Line A, done only to count
                 // pages. The footer shows "page/total", so the total must be known before any real
-                // page is rendered. The count lands in ecgPageCountForLineA, which sizes the Line
+                // page is rendered. The count lands in ecdPageCountForLineA, which sizes the Line
                 // A ECD configuration pages below.
                 while ( nextEcdAddress >= 0 )
                 {
@@ -1274,11 +1274,11 @@ namespace SimpleWizard.Applications.ViewModels
                     // or -1 once no more devices remain. The -1 ends the loop, so an empty line
                     // still counts one page.
                     nextEcdAddress = AddEcdConfiguration( tempTableForCounting, DaliLine.LineA, nextEcdAddress, configDictionary );
-                    ecgPageCountForLineA++;
+                    ecdPageCountForLineA++;
                 }
 
                 nextEcdAddress = 0;
-                // Same dry run for Line B. Its count, ecdPageCountForLineA, sizes the Line B ECD
+                // Same dry run for Line B. Its count, ecdPageCountForLineB, sizes the Line B ECD
                 // configuration pages below.
                 while ( nextEcdAddress >= 0 )
                 {
@@ -1291,13 +1291,13 @@ namespace SimpleWizard.Applications.ViewModels
                         column.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Left;
                     }
                     nextEcdAddress = AddEcdConfiguration( tempTableForCounting, DaliLine.LineB, nextEcdAddress, configDictionary );
-                    ecdPageCountForLineA++;
+                    ecdPageCountForLineB++;
                 }
 
                 // Each line gets five fixed pages (ECG groups, scenes, configurations, ECD groups
                 // 00-31 and 32-63), then its ECD configuration pages; one sign page comes last.
                 // Example: 1 page for A and 2 for B gives 5+1+5+2+1 = 14 pages.
-                var pageInfoArray = new ReportPageInfo[5 + ecgPageCountForLineA + 5 + ecdPageCountForLineA + 1];
+                var pageInfoArray = new ReportPageInfo[5 + ecdPageCountForLineA + 5 + ecdPageCountForLineB + 1];
                 var pageIndex = 0;
 
                 pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcgGroup, 1, "Line A ECG Groups", DaliLine.LineA );
@@ -1305,7 +1305,7 @@ namespace SimpleWizard.Applications.ViewModels
                 pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcgConfiguration, 1, "Line A ECG Configurations", DaliLine.LineA );
                 pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcdGroup, 1, "Line A ECD Groups (00-31)", DaliLine.LineA );
                 pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcdGroup, 2, "Line A ECD Groups (32-63)", DaliLine.LineA );
-                for ( int i = 0; i < ecgPageCountForLineA; i++ )
+                for ( int i = 0; i < ecdPageCountForLineA; i++ )
                 {
                     pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcdConfiguration, ( i + 1 ), "Line A ECD Configurations", DaliLine.LineA );
                 }
@@ -1315,7 +1315,7 @@ namespace SimpleWizard.Applications.ViewModels
                 pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcgConfiguration, 1, "Line B ECG Configurations", DaliLine.LineB );
                 pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcdGroup, 1, "Line B ECD Groups (00-31)", DaliLine.LineB );
                 pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcdGroup, 2, "Line B ECD Groups (32-63)", DaliLine.LineB );
-                for ( int i = 0; i < ecdPageCountForLineA; i++ )
+                for ( int i = 0; i < ecdPageCountForLineB; i++ )
                 {
                     pageInfoArray[pageIndex++] = new ReportPageInfo( ReportType.EcdConfiguration, ( i + 1 ), "Line B ECD Configurations", DaliLine.LineB );
                 }
@@ -2203,7 +2203,7 @@ namespace SimpleWizard.Applications.ViewModels
 
                 // Snapshot of the values the user asked for, in the same order as valueNames in
                 // VerifyWrittenValues.
-                byte[] oldValues = new byte[]{
+                byte[] requestedValues = new byte[]{
                     ballastData.Maximum.Value,
                     ballastData.Minimum.Value,
                     ballastData.Scenes[0].Value,
@@ -2214,7 +2214,7 @@ namespace SimpleWizard.Applications.ViewModels
                     ballastData.FadeTime,
                     ballastData.FadeRate};
 
-                var readTask = Task.Factory.StartNew( () =>
+                var writeTask = Task.Factory.StartNew( () =>
                 {
                     _Manager.UpdateControlGearSimple( device, _ControlGearConfiguration.BallastData );
                 } );
@@ -2222,12 +2222,12 @@ namespace SimpleWizard.Applications.ViewModels
                 // Chain: write, then reread (which starts its own read task), then compare. The
                 // compare step waits on the handle, because the reread returns before its read
                 // finishes.
-                var validateTask = readTask.ContinueWith( ( continuation ) => ReadControlGear() );
-                validateTask.ContinueWith( (continuation) => VerifyWrittenValues(oldValues, device) );
+                var rereadTask = writeTask.ContinueWith( ( continuation ) => ReadControlGear() );
+                rereadTask.ContinueWith( (continuation) => VerifyWrittenValues(requestedValues, device) );
             }
         }
 
-        private void VerifyWrittenValues(byte[] oldValues, ICyvetiaDevice device)
+        private void VerifyWrittenValues(byte[] requestedValues, ICyvetiaDevice device)
         {
             // Waits up to 10 s for the reread. On timeout the check is skipped without a message.
             if ( !_waitHandleForReadComplete.WaitOne( 10000 ) )
@@ -2265,7 +2265,7 @@ namespace SimpleWizard.Applications.ViewModels
             // listed. Example: a changed Min Level and Fade Rate gives "Min Level, Fade Rate".
             for ( int i = 0; i < 9; i++ )
             {
-                if ( oldValues[i] != newValues[i] )
+                if ( requestedValues[i] != newValues[i] )
                 {
                     if ( string.IsNullOrEmpty( parametersNotChangedAsExpected ) )
                     {
@@ -2348,7 +2348,7 @@ namespace SimpleWizard.Applications.ViewModels
 
         protected override int GetHelpTopicId()
         {
-            return 22184;
+            return HelpConstants.ConfigurationStepId;
         }
         protected override string GetStepTitle()
         {

@@ -1,4 +1,5 @@
 using Lorsalix.App.UI.WPF.Common;
+using SimpleWizard.Applications.Common;
 
 namespace SimpleWizard.Applications.ViewModels
 {
@@ -198,7 +199,7 @@ namespace SimpleWizard.Applications.ViewModels
         protected virtual int GetHelpTopicId()
         {
             // Default help topic for steps that do not override this.
-            return 22142;
+            return HelpConstants.IntroductionId;
         }
 
         /// <summary>

@@ -156,9 +156,9 @@ namespace SimpleWizard.Applications.ViewModels
 			RefreshRemoteDesktopValue();
 
 			Window thisWindow = (Window)_View;
-			Window availableScanWindow = (Window)ViewModelFactory.DefaultInstance.MainView;
+			Window mainWindow = (Window)ViewModelFactory.DefaultInstance.MainView;
 
-			thisWindow.Owner = availableScanWindow;
+			thisWindow.Owner = mainWindow;
 
 			// Started before ShowDialog, which blocks; while the window is open the status is
 			// re-read every 5 seconds so changes made elsewhere appear.

@@ -37,7 +37,7 @@ namespace SimpleWizard.Applications.ViewModels
 				/// </summary>
 				private readonly IList<KeyValuePair<string, int>> _sensorOverrideOptionsV1;
 				private readonly IList<KeyValuePair<string, int>> _sensorOverrideOptionsV2;
-				private IList<KeyValuePair<string, int>> _sensorOverrideOpitons;
+				private IList<KeyValuePair<string, int>> _sensorOverrideOptions;
 				#endregion
 				#endregion
 
@@ -100,7 +100,7 @@ namespace SimpleWizard.Applications.ViewModels
 						{
 								if (_EditedSensor != null)
 								{
-										if ((decimal)_EditedSensor.DeviceType == 253m || (decimal)_EditedSensor.DeviceType == 183m)
+										if (_EditedSensor.DeviceType == 253 || _EditedSensor.DeviceType == 183)
 										{
 												return true;
 										}
@@ -115,7 +115,7 @@ namespace SimpleWizard.Applications.ViewModels
 				{
 						get
 						{
-								if (_EditedSensor != null && (decimal)_EditedSensor.DeviceType == 253m)
+								if (_EditedSensor != null && _EditedSensor.DeviceType == 253)
 								{
 										return true;
 								}
@@ -128,7 +128,7 @@ namespace SimpleWizard.Applications.ViewModels
 				{
 						get
 						{
-								if (_EditedSensor != null && (decimal)_EditedSensor.DeviceType == 183m)
+								if (_EditedSensor != null && _EditedSensor.DeviceType == 183)
 								{
 										return true;
 								}
@@ -219,12 +219,12 @@ namespace SimpleWizard.Applications.ViewModels
 
 				public IList<KeyValuePair<string, int>> SensorOverrideOptions
 				{
-						get { return _sensorOverrideOpitons; }
+						get { return _sensorOverrideOptions; }
 						// No equality check, so every assignment raises a notification, even with
 						// the same list.
 						protected set
 						{
-								_sensorOverrideOpitons = value;
+								_sensorOverrideOptions = value;
 								RaisePropertyChanged(()=> SensorOverrideOptions);
 						}
 				}

@@ -228,8 +228,7 @@ namespace SimpleWizard.Applications.ViewModels
                             // then confirm a swap.
                             if (!IsAddressFree((DaliLine)ecd.Line, newAddress))
                             {
-                                var ret = WizardHelper.ShowYesNoQuestionSimpleWizard("Readdress", "Address " + newAddress + " already exists.\nDo you want to swap address " + ecd.Address + " with address " + newAddress + "?");
-                                if (ret)
+                                if (WizardHelper.ShowYesNoQuestionSimpleWizard("Readdress", "Address " + newAddress + " already exists.\nDo you want to swap address " + ecd.Address + " with address " + newAddress + "?"))
                                 {
                                     SwapAddress(ecd, newAddress);
                                 }
@@ -332,8 +331,8 @@ namespace SimpleWizard.Applications.ViewModels
         private bool IsAddressFree(DaliLine line, byte address)
         {
             var psLine = WizardHelper.DefaultPowerSupply.GetLine(line);
-            var find = psLine.Devices.ControlDevices.Values.FirstOrDefault(dev => dev.Address == address);
-            if (find == null)
+            var existingDevice = psLine.Devices.ControlDevices.Values.FirstOrDefault(dev => dev.Address == address);
+            if (existingDevice == null)
             {
                 if (!WizardHelper.DefaultCommM3.QueryECDAddress((byte)line, address))
                 {
@@ -417,10 +416,9 @@ namespace SimpleWizard.Applications.ViewModels
                 _selectionTimer = null;
                 RefreshSelectionCommandStatus();
 
-                var title = "";
-                title = string.Concat(title, "E", (LineASelected ? "A" : "B"), selectAddress);
+                var deviceName = "E" + (LineASelected ? "A" : "B") + selectAddress;
 
-                var content = "Control Device '" + title + "' is selected";
+                var content = "Control Device '" + deviceName + "' is selected";
                 WizardHelper.ShowMessageBoxSimpleWizard("Monitor Selection", MessageBoxButton.OK, content);
             }
         }
@@ -486,7 +484,7 @@ namespace SimpleWizard.Applications.ViewModels
 
         protected override int GetHelpTopicId()
         {
-            return 22183;
+            return HelpConstants.SortECDAddressesStepId;
         }
 
         protected override string GetStepTitle()

@@ -354,10 +354,10 @@ namespace SimpleWizard.Applications.ViewModels
             allAddresses.Sort();
             if (allAddresses.Last() + 1 != allAddresses.Count)
             {
-                var keepGoing = WizardHelper.ShowYesNoQuestionSimpleWizard("Warning",
+                var stopSorting = WizardHelper.ShowYesNoQuestionSimpleWizard("Warning",
                                    "Your device addresses are not well organised. Maybe you are using some preconfigured devices.  It is recommended to go back to step 2, check \"Clear Existing Address\" and find the devices again.   Click \"Yes\" to stop sorting or \"No\" to ignore and continue anyway.");
                 // Yes means stop sorting, so a true answer returns false and the line is skipped.
-                if (keepGoing)
+                if (stopSorting)
                 {
                     return false;
                 }
@@ -567,7 +567,7 @@ namespace SimpleWizard.Applications.ViewModels
         /// <returns>int</returns>
         protected override int GetHelpTopicId()
         {
-            return 22182;
+            return HelpConstants.SortECGAddressesStepId;
         }
 
         /// <summary>

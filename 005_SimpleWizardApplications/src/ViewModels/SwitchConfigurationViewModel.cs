@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows.Input;
+using DeviceInfo;
 using Lorsalix.App.App_Component;
 using Lorsalix.App.Common;
 using Lorsalix.App.DALI;
@@ -186,18 +187,18 @@ namespace SimpleWizard.Applications.ViewModels
                     // display edits no switch.
                     if (EditedDeviceDisplay != null && EditedDeviceDisplay.IsSlave)
                     {
-                        ICyvetiaSwitch ms = EditedDeviceDisplay.Device as ICyvetiaSwitch;
-                        if (ms != null)
+                        ICyvetiaSwitch masterSwitch = EditedDeviceDisplay.Device as ICyvetiaSwitch;
+                        if (masterSwitch != null)
                         {
-                            EditedSwitch = ms.SwitchSlave;
+                            EditedSwitch = masterSwitch.SwitchSlave;
                             // Returns early so the sensor cast below is not tried once a switch
                             // slave has been found.
                             return;
                         }
 
-                        ICyvetiaSensor ms2 = EditedDeviceDisplay.Device as ICyvetiaSensor;
-                        if (ms2 != null)
-                            EditedSwitch = ms2.SwitchDevice;
+                        ICyvetiaSensor sensor = EditedDeviceDisplay.Device as ICyvetiaSensor;
+                        if (sensor != null)
+                            EditedSwitch = sensor.SwitchDevice;
                         
                     }
                     else
@@ -595,7 +596,7 @@ namespace SimpleWizard.Applications.ViewModels
                 this.ShowSlaveTypeOptions = false;
                 this.RefreshTemplateOptionsForSingleAndDualSwitch(applyingTemplate);
             }
-            else if (device.DeviceType == 183)
+            else if (device.DeviceType == (byte)DeviceType.SimpleWizardDeviceType.CyvetiaMultiSensor)
             {
                 //DC-DAL31M
                 this.ShowLedOptions = false;
@@ -697,9 +698,9 @@ namespace SimpleWizard.Applications.ViewModels
             for (int i = 0; i < this._ActionOptions.Count; ++i)
             {
                 IList<ActionTag> actionTagList;
-                int dismissCase;
-                string message;
-                SimpleActionTag.GetActionOptions(EditedSwitch.Profiles[0].FunctionType, i + 1, out actionTagList, out dismissCase, out message);
+                int defaultActionValue;
+                string actionDescription;
+                SimpleActionTag.GetActionOptions(EditedSwitch.Profiles[0].FunctionType, i + 1, out actionTagList, out defaultActionValue, out actionDescription);
                 // The off/down dimmer template needs a first-press list that includes Off, and it
                 // is swapped in only while a template is being applied. On a plain refresh the
                 // normal dimmer list for press 1 is used.
@@ -716,7 +717,7 @@ namespace SimpleWizard.Applications.ViewModels
                 // comparing the reference against the shared empty list. A different empty list
                 // instance would still count as available.
                 this._ActionAvailability[i] = (actionTagList != ActionTag.EmptyList);
-                this._ActionDescription[i] = message;
+                this._ActionDescription[i] = actionDescription;
             }
             if (!applyingTemplate || ProposedActionSet == null)
             {
@@ -803,9 +804,8 @@ namespace SimpleWizard.Applications.ViewModels
             // profile whenever Profiles is non-null.
             if (_ProposedActionSet != null && _EditedSwitch != null && _EditedSwitch.Profiles != null)
             {
-                // Only the first profile is ever edited; a profile that is not an
-                // ICyvetiaSwitchProfile leaves this null.
-                ICyvetiaSwitchProfile profile = _EditedSwitch.Profiles[0] as ICyvetiaSwitchProfile;
+                // Only the first profile is ever edited.
+                ICyvetiaSwitchProfile profile = _EditedSwitch.Profiles[0];
                 // Always writes exactly four actions into the first profile only, so both the
                 // profile's Actions and the template's Actions must hold at least four entries.
                 for (int i = 0; i < 4; ++i)
@@ -816,7 +816,7 @@ namespace SimpleWizard.Applications.ViewModels
                     // when the template's action equals the one already stored. Without it,
                     // re-applying the same template would raise no change and bound views would
                     // keep stale state. The order must stay -1 first, then the template value.
-                    profile.Actions[i].Action = (int)_ProposedActionSet.Actions[i];
+                    profile.Actions[i].Action = _ProposedActionSet.Actions[i];
                 }
             }
         }
@@ -828,21 +828,21 @@ namespace SimpleWizard.Applications.ViewModels
             {
                 // Assumes the previous switch has at least one profile; an empty Profiles list
                 // would throw here.
-                base.RemoveWeakEventListener(previousSwitch.Profiles[0] as INotifyPropertyChanged, this.OnEditedSwitchProfilePropertyChanged);
-                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[0] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
-                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[1] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
-                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[2] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
+                base.RemoveWeakEventListener(previousSwitch.Profiles[0], this.OnEditedSwitchProfilePropertyChanged);
+                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[0], this.OnEditedSwitchProfileActionPropertyChanged);
+                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[1], this.OnEditedSwitchProfileActionPropertyChanged);
+                base.RemoveWeakEventListener(previousSwitch.Profiles[0].Actions[2], this.OnEditedSwitchProfileActionPropertyChanged);
             }
 
             if (currentSwitch != null)
             {
                 // Linkages to the current switch
-                base.AddWeakEventListener(currentSwitch.Profiles[0] as INotifyPropertyChanged, this.OnEditedSwitchProfilePropertyChanged);
+                base.AddWeakEventListener(currentSwitch.Profiles[0], this.OnEditedSwitchProfilePropertyChanged);
                 // Only actions 0 to 2 are watched, because the fourth press never gates another
                 // press.
-                base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[0] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
-                base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[1] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
-                base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[2] as INotifyPropertyChanged, this.OnEditedSwitchProfileActionPropertyChanged);
+                base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[0], this.OnEditedSwitchProfileActionPropertyChanged);
+                base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[1], this.OnEditedSwitchProfileActionPropertyChanged);
+                base.AddWeakEventListener(currentSwitch.Profiles[0].Actions[2], this.OnEditedSwitchProfileActionPropertyChanged);
             }
         }
 
@@ -857,11 +857,11 @@ namespace SimpleWizard.Applications.ViewModels
                     this.ActionEnabled[0] = true;
                     // A later press can be edited only when the press before it is something other
                     // than NoPress.
-                    this.ActionEnabled[1] = EditedSwitch.Profiles[0].Actions[0].Action == (int)ActionTag.NoPress ? false : true;
+                    this.ActionEnabled[1] = EditedSwitch.Profiles[0].Actions[0].Action == ActionTag.NoPress ? false : true;
                     this.ActionAvailability[1] = this.ActionEnabled[1];
-                    this.ActionEnabled[2] = EditedSwitch.Profiles[0].Actions[1].Action == (int)ActionTag.NoPress ? false : true;
+                    this.ActionEnabled[2] = EditedSwitch.Profiles[0].Actions[1].Action == ActionTag.NoPress ? false : true;
                     this.ActionAvailability[2] = this.ActionEnabled[2];
-                    this.ActionEnabled[3] = EditedSwitch.Profiles[0].Actions[2].Action == (int)ActionTag.NoPress ? false : true;
+                    this.ActionEnabled[3] = EditedSwitch.Profiles[0].Actions[2].Action == ActionTag.NoPress ? false : true;
                     this.ActionAvailability[3] = this.ActionEnabled[3];
 
                     // This keeps presses contiguous. Once a press is NoPress, every later press is
@@ -870,16 +870,16 @@ namespace SimpleWizard.Applications.ViewModels
                     bool changed = false;
                     for (int i = 0; i < 3; ++i)
                     {
-                        if (EditedSwitch.Profiles[0].Actions[i].Action == (int)ActionTag.NoPress)
+                        if (EditedSwitch.Profiles[0].Actions[i].Action == ActionTag.NoPress)
                         {
                             for (int j = i + 1; j < 4; ++j)
                             {
-                                if (EditedSwitch.Profiles[0].Actions[j].Action != (int)ActionTag.NoPress)
+                                if (EditedSwitch.Profiles[0].Actions[j].Action != ActionTag.NoPress)
                                 {
                                     // Each write raises this handler again for actions 0 to 2, and
                                     // the nested pass then finds nothing left to change, so the
                                     // recursion stops.
-                                    EditedSwitch.Profiles[0].Actions[j].Action = (int)ActionTag.NoPress;
+                                    EditedSwitch.Profiles[0].Actions[j].Action = ActionTag.NoPress;
                                     changed = true;
                                 }
                             }

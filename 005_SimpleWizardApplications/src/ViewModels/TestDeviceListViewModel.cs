@@ -171,15 +171,15 @@ namespace SimpleWizard.Applications.ViewModels
                 IsWorking = true;
                 var line = (DaliLine)param;
                 // Set before the task starts so that ScanLinesCompleted knows whether Line A's
-                // completion must chain a Line B scan. Unknown stands for both lines, and the flag
-                // is only true when neither line is empty.
-                _needToScanLineBAfterLineA = line == DaliLine.Unknown && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty &&
+                // completion must chain a Line B scan. The flag is only true when neither line is
+                // empty.
+                _needToScanLineBAfterLineA = line == DaliLine.Both && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty &&
                                     !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
                 // The scan starts on a background task, so CurrentTestResult is assigned and its
                 // change raised off the calling thread.
                 System.Threading.Tasks.Task.Factory.StartNew(() =>
                     {
-                        if (line == DaliLine.Unknown || line == DaliLine.LineA)
+                        if (line == DaliLine.Both || line == DaliLine.LineA)
                         {
                             if (!WizardHelper.DefaultPowerSupply.LineA.LineEmpty)
                             {
@@ -194,9 +194,9 @@ namespace SimpleWizard.Applications.ViewModels
                             }
                         }
 
-                        // With Unknown and an empty Line A, control reaches here and Line B is
+                        // With Both and an empty Line A, control reaches here and Line B is
                         // scanned alone.
-                        if (line == DaliLine.Unknown || line == DaliLine.LineB)
+                        if (line == DaliLine.Both || line == DaliLine.LineB)
                         {
                             if (!WizardHelper.DefaultPowerSupply.LineB.LineEmpty)
                             {
@@ -214,7 +214,7 @@ namespace SimpleWizard.Applications.ViewModels
         {
             // A new scan is allowed only when idle or finished. Started and Stopping both block
             // it.
-            var test = _CurrentOperationState == OperationState.NotStarted || _CurrentOperationState == OperationState.Completed;
+            var canScan = _CurrentOperationState == OperationState.NotStarted || _CurrentOperationState == OperationState.Completed;
 
             if(param is DaliLine)
             {
@@ -222,27 +222,27 @@ namespace SimpleWizard.Applications.ViewModels
                 switch(line)
                 {
                     case DaliLine.LineA:
-                        return test && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty;
+                        return canScan && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty;
                     case DaliLine.LineB:
-                        return test && !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
-                    // Unknown needs both lines populated. A single populated line is scanned
+                        return canScan && !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
+                    // Both needs both lines populated. A single populated line is scanned
                     // through its own LineA or LineB parameter.
-                    case DaliLine.Unknown:
-                        return test && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty && !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
+                    case DaliLine.Both:
+                        return canScan && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty && !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
                 }
             }
 
             // A parameter that is not a DaliLine is judged on state alone, but Scan does nothing
             // with such a parameter.
-            return test;
+            return canScan;
         }
 
 
         void StopScan(object param)
         {
             CurrentOperationState = OperationState.Stopping;
-            // Unknown is passed so that the stop covers whichever line is currently scanning.
-            _DeviceMgr.StopScan(DaliLine.Unknown);
+            // Both is passed so that the stop covers whichever line is currently scanning.
+            _DeviceMgr.StopScan(DaliLine.Both);
         }
 
         bool CanStopScan(object param)
@@ -351,7 +351,7 @@ namespace SimpleWizard.Applications.ViewModels
 
         protected override int GetHelpTopicId()
         {
-            return 22181;
+            return HelpConstants.CheckDeviceListStepId;
         }
 
         protected override string GetStepTitle()

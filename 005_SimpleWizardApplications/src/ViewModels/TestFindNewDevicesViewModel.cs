@@ -229,7 +229,7 @@ namespace SimpleWizard.Applications.ViewModels
         {
 
             // Starting is allowed only when idle or finished. Started and Stopping both block it.
-            var test = _CurrentOperationState == OperationState.NotStarted || _CurrentOperationState == OperationState.Completed;
+            var canStart = _CurrentOperationState == OperationState.NotStarted || _CurrentOperationState == OperationState.Completed;
 
             if(param is DaliLine)
             {
@@ -237,24 +237,24 @@ namespace SimpleWizard.Applications.ViewModels
                 switch(line)
                 {
                     case DaliLine.LineA:
-                        return test && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty;
+                        return canStart && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty;
                     case DaliLine.LineB:
-                        return test && !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
-                    // Unknown needs both lines populated. A single populated line is run through
+                        return canStart && !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
+                    // Both needs both lines populated. A single populated line is run through
                     // its own LineA or LineB parameter.
-                    case DaliLine.Unknown:
-                        return test && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty && !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
+                    case DaliLine.Both:
+                        return canStart && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty && !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;
                 }
             }
 
-            return test;
+            return canStart;
         }
 
         void Stop()
         {
             CurrentOperationState = OperationState.Stopping;
-            // Unknown is passed so that the stop covers whichever line is running.
-            _WiringTestMgr.StopFindNewDevices(DaliLine.Unknown);
+            // Both is passed so that the stop covers whichever line is running.
+            _WiringTestMgr.StopFindNewDevices(DaliLine.Both);
         }
 
         bool CanStop()
@@ -280,12 +280,12 @@ namespace SimpleWizard.Applications.ViewModels
             IsQualified = false;
             IsWorking = true;
             // Computed before the first line starts, so the completion handler knows whether to
-            // chain Line B. It is only true for Unknown with both lines populated.
-            _needToScanLineBAfterLineA = selectedLines == DaliLine.Unknown && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty &&
+            // chain Line B. It is only true for Both with both lines populated.
+            _needToScanLineBAfterLineA = selectedLines == DaliLine.Both && !WizardHelper.DefaultPowerSupply.LineA.LineEmpty &&
                                         !WizardHelper.DefaultPowerSupply.LineB.LineEmpty;  
                                 
             // Find new devices
-            if(selectedLines == DaliLine.Unknown || selectedLines == DaliLine.LineA)
+            if(selectedLines == DaliLine.Both || selectedLines == DaliLine.LineA)
             {
                 if(!WizardHelper.DefaultPowerSupply.LineA.LineEmpty)
                 {
@@ -297,9 +297,9 @@ namespace SimpleWizard.Applications.ViewModels
                 }
             }
 
-            // Reached for LineB, or for Unknown when Line A is empty, in which case Line B runs
+            // Reached for LineB, or for Both when Line A is empty, in which case Line B runs
             // alone.
-            if(selectedLines == DaliLine.Unknown || selectedLines == DaliLine.LineB)
+            if(selectedLines == DaliLine.Both || selectedLines == DaliLine.LineB)
             {
                 if(!WizardHelper.DefaultPowerSupply.LineB.LineEmpty)
                 {
@@ -318,7 +318,7 @@ namespace SimpleWizard.Applications.ViewModels
 
         protected override int GetHelpTopicId()
         {
-            return 22180;
+            return HelpConstants.FindNewDevicesStepId;
         }
 
         protected override string GetStepTitle()

@@ -35,7 +35,7 @@ namespace SimpleWizard.Applications.ViewModels
 
         // for changing navigation button states
         private bool _IsAtFirstView;
-        private bool _IsAtlastView;
+        private bool _IsAtLastView;
         #endregion
 
         #region Constructor
@@ -233,12 +233,12 @@ namespace SimpleWizard.Applications.ViewModels
         /// </summary>
         public bool IsAtLastView
         {
-            get { return _IsAtlastView; }
+            get { return _IsAtLastView; }
             set
             {
-                if (_IsAtlastView != value)
+                if (_IsAtLastView != value)
                 {
-                    _IsAtlastView = value;
+                    _IsAtLastView = value;
                     RaisePropertyChanged(() => IsAtLastView);
                 }
             }

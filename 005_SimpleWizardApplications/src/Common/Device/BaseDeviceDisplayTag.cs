@@ -64,7 +64,7 @@ namespace SimpleWizard.Applications.Common.Device
                 {
                     return SlaveType;
                 }
-                return _Device.IsExtended ? DeviceType.GetDeviceTypeName((DeviceType.SimpleWizardDeviceType)(byte)_Device.DeviceType) : "ECG";
+                return _Device.IsExtended ? DeviceType.GetDeviceTypeName((DeviceType.SimpleWizardDeviceType)_Device.DeviceType) : "ECG";
             }
         }
 
