@@ -857,11 +857,11 @@ namespace SimpleWizard.Applications.ViewModels
                     this.ActionEnabled[0] = true;
                     // A later press can be edited only when the press before it is something other
                     // than NoPress.
-                    this.ActionEnabled[1] = EditedSwitch.Profiles[0].Actions[0].Action == ActionTag.NoPress ? false : true;
+                    this.ActionEnabled[1] = EditedSwitch.Profiles[0].Actions[0].Action != ActionTag.NoPress;
                     this.ActionAvailability[1] = this.ActionEnabled[1];
-                    this.ActionEnabled[2] = EditedSwitch.Profiles[0].Actions[1].Action == ActionTag.NoPress ? false : true;
+                    this.ActionEnabled[2] = EditedSwitch.Profiles[0].Actions[1].Action != ActionTag.NoPress;
                     this.ActionAvailability[2] = this.ActionEnabled[2];
-                    this.ActionEnabled[3] = EditedSwitch.Profiles[0].Actions[2].Action == ActionTag.NoPress ? false : true;
+                    this.ActionEnabled[3] = EditedSwitch.Profiles[0].Actions[2].Action != ActionTag.NoPress;
                     this.ActionAvailability[3] = this.ActionEnabled[3];
 
                     // This keeps presses contiguous. Once a press is NoPress, every later press is
